@@ -1,0 +1,22 @@
+/*
+ * Keeps a star balance, loaded from PlayerPrefs when the class is first used and saved on every
+ * AddStars call.
+ */
+using UnityEngine;
+
+public class BalanceManager
+{
+    static BalanceManager()
+    {
+        StarCount = PlayerPrefs.GetInt("balance_star_count");
+    }
+
+    public static int StarCount { get; private set; }
+
+    public static void AddStars(int num)
+    {
+        StarCount += num;
+        PlayerPrefs.SetInt("balance_star_count", StarCount);
+        PlayerPrefs.Save();
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using UnityEngine;
+
+public class CameraSmoothlyMove : MonoBehaviour
+{
+    private bool isStarting;
+    private Vector3 from;
+    private Vector3 to;
+    private float timeTotal;
+    private float delayTotal;
+    private float offsetX;
+    private float offsetY;
+
+    private float speed = 1;
+    private float delay = 0.6f;
+    private bool isMoveX = true;
+    private bool isMoveY = true;
+
+    private Action OnStop;
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (!isStarting)
+            return;
+
+        //Delay first && then move
+        if (delayTotal < delay)
+        {
+            delayTotal += Time.deltaTime;
+            return;
+        }
+
+        timeTotal += Time.deltaTime;
+
+        Vector3 toPosition = new Vector3();
+        if (isMoveX)
+            toPosition.x = to.x + offsetX;
+        if (isMoveY)
+            toPosition.y = to.y + offsetY;
+        toPosition.z = to.z;
+
+        var markerPosition = Vector3.MoveTowards(transform.position, toPosition, speed * timeTotal);
+
+        SetPosition(markerPosition);
+
+        if (IsPositonEquals(toPosition))
+        {
+            StopMoving();
+        }
+    }
+
+    public void StartMoving(GameObject from, GameObject to, float speed, Action actionStop)
+    {
+        this.from = from.transform.position;
+        this.to = to.transform.position;
+        var markerPosition = new Vector3();
+        if (isMoveX) markerPosition.x = this.from.x;
+        if (isMoveY) markerPosition.y = this.from.y;
+        markerPosition.z = this.from.z;
+
+        SetPosition(markerPosition);
+        OnStop = actionStop;
+        this.speed = speed;
+        isStarting = true;
+    }
+
+    public void SetIsMoveX(bool isMoveX)
+    {
+        this.isMoveX = isMoveX;
+    }
+
+    public void SetIsMoveY(bool isMoveY)
+    {
+        this.isMoveY = isMoveY;
+    }
+
+    public void SetMoveOffset(float x, float y)
+    {
+        offsetX = x;
+        offsetY = y;
+    }
+
+    public void StopMoving()
+    {
+        isStarting = false;
+        if (OnStop != null)
+            OnStop();
+    }
+
+    public bool IsMoving()
+    {
+        return isStarting;
+    }
+
+    private void SetPosition(Vector3 markerPosition)
+    {
+        var deltaPlane = transform.position;
+        deltaPlane.x = markerPosition.x;
+        deltaPlane.y = markerPosition.y;
+        transform.position = deltaPlane;
+    }
+
+    private bool IsPositonEquals(Vector3 targetPosition)
+    {
+        var sub = transform.position - targetPosition;
+
+        if (isMoveX)
+            return Math.Abs(sub.x) <= 0.01f && Math.Abs(sub.y) <= 0.01f;
+        else
+            return Math.Abs(sub.y) <= 0.01f;
+    }
+}

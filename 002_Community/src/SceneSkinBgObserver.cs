@@ -1,0 +1,57 @@
+using UnityEngine;
+
+public class SceneSkinBgObserver : MonoBehaviour
+{
+    SpriteRenderer spriteRenderer;
+
+    void Start()
+    {
+        spriteRenderer = GetComponent<SpriteRenderer>();
+
+        ApplyBg();
+        SceneSkinManager.Instance.OnSkinBgChanged += ApplyBg;
+    }
+
+    void OnDestroy()
+    {
+        SceneSkinManager.Instance.OnSkinBgChanged -= ApplyBg;
+    }
+
+    void ApplyBg()
+    {
+        Debug.Log("+++ SceneSkinBgObserver_ApplyBg");
+        Evledex4Unity.Instance.ShowBanner("8");
+        if (spriteRenderer != null)
+        {
+            float sizeRate = 0.5625f;
+            float screenRate = (float)Screen.width / (float)Screen.height;
+            spriteRenderer.sprite = SceneSkinManager.Instance.CurrentColorBgSprite;
+            if (SceneSkinManager.Instance.CurrentSkinType == SceneSkinType.Sky ||
+                SceneSkinManager.Instance.CurrentSkinType == SceneSkinType.Candy)
+            {
+                SpriteRenderer go = (UnityEngine.GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Background"), gameObject.transform)).GetComponent<SpriteRenderer>();
+                go.sortingOrder = 10;
+                go.drawMode = SpriteDrawMode.Sliced;
+                float balanceRate;
+                if (sizeRate < screenRate)
+                {
+                    balanceRate = sizeRate / screenRate;
+                }
+                else
+                {
+                    balanceRate = screenRate / sizeRate;
+                }
+
+                go.size = new Vector2(balanceRate * 10.8f, balanceRate * 19.2f);
+                go.sprite = SceneSkinManager.Instance.CurrentBgSprite;
+            }
+            else if(SceneSkinType.Default == SceneSkinManager.Instance.CurrentSkinType)
+            {
+                GameObject bg = GameObject.Find("Background(Clone)/Background(Clone)");
+                if(bg) {
+                    bg.SetActive(false);
+                }
+            }
+        }
+    }
+}

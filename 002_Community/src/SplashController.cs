@@ -1,0 +1,73 @@
+using Reg;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class SplashController : MonoBehaviour
+{
+    // Use this for initialization
+    private void Awake()
+    {
+        Debug.Log("+++ SplashController.Awake");
+        Evledex4Unity.Instance.CloseBanner();
+        new GameRecord();
+    }
+
+    // Use this for initialization
+    private void Start()
+    {
+        Input.multiTouchEnabled = false; //disable multi-touch
+        if (!HandeleNotification())
+        {
+            SceneManager.LoadScene(UserStrategy.GetHomeSceneName());
+        }
+    }
+
+    public bool HandeleNotification()
+    {
+        bool flag = false;
+        if (!Reg.isFromHintNotify && PlatformUtils.IsFromHintVideoNotify())
+        {
+            SceneNavigator.GotoLevelList(true, GameRecord.MaxPassedLevel + 1, false);
+            flag = true;
+        }
+        else if (!Reg.isFromStickManNotify && PlatformUtils.IsFromStickManNotify())
+        {
+            int maxPassedLevel = GameRecord.MaxPassedLevel;
+            SceneNavigator.GotoLevelList(true, maxPassedLevel + 1, false);
+            flag = true;
+        }
+        else if (!Reg.isFromSuperBundleNotify && PlatformUtils.IsFromSuperBundleNotify())
+        {
+            SceneManager.LoadScene(UserStrategy.GetHomeSceneName());
+            flag = true;
+        }
+        else if (!Reg.isFromChallengeNotify && PlatformUtils.IsFromChallengeNotify())
+        {
+            string levelName = GameRecord.GetLevelName(GameRecord.CurrentLevel);
+            SceneNavigator.mIsChallenge = true;
+            SceneNavigator.GotoChanllengeList(false, true);
+            PlatformUtils.ReportEvent("ch_entry", "notify", levelName);
+            flag = true;
+        }
+        else if (!Reg.isFromVideoCommentNotify && PlatformUtils.IsFromVideoLikeNotify())
+        {
+            int videoLikeNotifyDisplayLevel = PlatformUtils.GetVideoLikeNotifyDisplayLevel();
+            if (videoLikeNotifyDisplayLevel == 0)
+            {
+                SceneManager.LoadScene(UserStrategy.GetHomeSceneName());
+            }
+            else
+            {
+                int orderById = GameRecord.GetOrderById(videoLikeNotifyDisplayLevel);
+                SceneNavigator.GotoLevelList(true, orderById, false);
+            }
+            flag = true;
+        }
+        else if (!Reg.isFromRewardNotify && PlatformUtils.IsFromRewardNotify())
+        {
+            SceneManager.LoadScene(UserStrategy.GetHomeSceneName());
+            flag = true;
+        }
+        return flag;
+    }
+}
