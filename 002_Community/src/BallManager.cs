@@ -178,7 +178,7 @@ public class BallManager  {
         CPlayerPrefs.Save();
     }
 
-    public void SelectBall(BallType type, bool isReward)
+    public void SelectBall(BallType type, bool isReward = true)
     {
         // Reselecting the active skin does nothing: nothing is saved and no change notification
         // fires.
@@ -205,7 +205,7 @@ public class BallManager  {
         PlatformUtils.RecordUseNewBall();
         // The notification comes last, so listeners read the already updated CurrentBallType and
         // BallSprite.
-        Reg.OnBallSpriteChanged();
+        Reg.OnBallSpriteChanged.Invoke();
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine.UI;
-using Dispatch;
 using UnityEngine;
 using Utils;
 

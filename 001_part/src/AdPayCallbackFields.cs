@@ -1,0 +1,7 @@
+using System;
+
+public partial class AdPayCallback
+{
+    private static AdPayCallback mInstance;
+    private Action<string> callback;
+}

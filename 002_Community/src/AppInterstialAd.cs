@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Interstitial ads by position: loaded on request, shown through Evledex4Unity's full-screen ad.
+/// </summary>
+public static class AppInterstialAd
+{
+    private static readonly HashSet<int> loaded = new HashSet<int>();
+
+    public static bool isAdLoaded(int position)
+    {
+        return loaded.Contains(position);
+    }
+
+    public static void LoadAd(int position)
+    {
+        loaded.Add(position);
+    }
+
+    public static void ShowAd(int position)
+    {
+        if (loaded.Remove(position))
+        {
+            CPlayerPrefs.SetInt("last_interstial_time", Utils.TimeUtil.GetCurentUnixTimeStamp());
+            Evledex4Unity.Instance.AndroidFullAd(position.ToString());
+        }
+    }
+}

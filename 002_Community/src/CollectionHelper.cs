@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+public static class CollectionHelper
+{
+    /// <summary>
+    /// The first element that matches, or the default value when none does or the array is null.
+    /// </summary>
+    public static T Find<T>(T[] array, Predicate<T> match)
+    {
+        return array == null ? default(T) : Array.Find(array, match);
+    }
+
+    public static bool Exists<T>(T[] array, Predicate<T> match)
+    {
+        return array != null && Array.Exists(array, match);
+    }
+
+    public static bool IsNullOrEmpty<T>(IEnumerable<T> collection)
+    {
+        return collection == null || !collection.Any();
+    }
+
+    /// <summary>
+    /// A random element, or the default value for a null or empty array.
+    /// </summary>
+    public static T GetRandomItem<T>(T[] array)
+    {
+        if (array == null || array.Length == 0)
+            return default(T);
+        return array[UnityEngine.Random.Range(0, array.Length)];
+    }
+}

@@ -1,0 +1,2 @@
+// The billing stand-in answers paid only for the tests.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]

@@ -1,0 +1,47 @@
+// Stand-in for UnityEngine.Events (Unity engine API), written for this port: UnityEvent and UnityAction.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    [System.Serializable]
+    public abstract class UnityEventBase
+    {
+        // listeners added from code; the scene's inspector-wired calls are the host's SendMessage
+        protected readonly List<System.Delegate> listeners = new List<System.Delegate>();
+
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public int GetPersistentEventCount() => 0;
+        protected void Add(System.Delegate d) { if (d != null) listeners.Add(d); }
+        protected void Remove(System.Delegate d) { listeners.Remove(d); }
+        // a copy, so listeners may remove themselves (or add others) while being called
+        protected System.Delegate[] Snapshot() => listeners.ToArray();
+    }
+
+    [System.Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
+        public void Invoke()
+        {
+            foreach (var d in Snapshot())
+                ((UnityAction)d)();
+        }
+    }
+
+    [System.Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Remove(call);
+        public void Invoke(T0 arg0)
+        {
+            foreach (var d in Snapshot())
+                ((UnityAction<T0>)d)(arg0);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine.Video (Unity engine API), written for this port. VideoPlayer decodes nothing:
+// Prepare completes on the next frame, then playing advances `time` with the frames up to a clip
+// length of 10 s, where loopPointReached fires. It is a MonoBehaviour here (a Behaviour in Unity) so
+// the engine's frame loop drives it through Update. Time runs unscaled, as Unity's default DSP clock.
+namespace UnityEngine.Video
+{
+    public class VideoPlayer : MonoBehaviour
+    {
+        public delegate void EventHandler(VideoPlayer source);
+
+        public event EventHandler prepareCompleted;
+        public event EventHandler loopPointReached;
+
+        public string url;
+        public RenderTexture targetTexture;
+
+        const double ClipLength = 10.0;
+        bool preparing, prepared, playing, paused;
+        int prepareFrame;
+        double position;
+
+        public bool isPrepared => prepared;
+        public bool isPlaying => playing && !paused;
+        public float frameRate => 30f;
+        public ulong frameCount => (ulong)(ClipLength * frameRate);
+
+        public double time
+        {
+            get => position;
+            set => position = System.Math.Clamp(value, 0, ClipLength);
+        }
+
+        public void Prepare()
+        {
+            if (prepared || preparing)
+                return;
+            preparing = true;
+            prepareFrame = Time.frameCount;
+        }
+
+        // playing an unprepared player prepares it first
+        public void Play()
+        {
+            playing = true;
+            paused = false;
+            Prepare();
+        }
+
+        public void Pause()
+        {
+            if (playing)
+                paused = true;
+        }
+
+        void Update()
+        {
+            if (prepared && playing && !paused)
+            {
+                position += Time.unscaledDeltaTime;
+                if (position >= ClipLength)
+                {
+                    position = ClipLength;
+                    playing = false;
+                    loopPointReached?.Invoke(this);
+                }
+            }
+            if (preparing && Time.frameCount > prepareFrame)
+            {
+                preparing = false;
+                prepared = true;
+                prepareCompleted?.Invoke(this);
+            }
+        }
+    }
+}

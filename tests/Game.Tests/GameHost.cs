@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Boots the game through the engine stand-in's host, each time from a fresh data folder, as the start does.
+/// </summary>
+public static class GameHost
+{
+    public static string Resources
+    {
+        get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+    }
+
+    public static string NewDataFolder()
+    {
+        return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+    }
+
+    // A new launch of the app: the platform bridge is made anew, as in a new process.
+    public static string Boot(string scene = "Splash", string dataFolder = null, string notify = null)
+    {
+        dataFolder = dataFolder ?? NewDataFolder();
+        typeof(Evledex4Unity).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        var extras = AndroidSdk.UnityPlayer.currentActivity.intent.extras;
+        extras.Remove("notify_type");
+        if (notify != null)
+        {
+            extras["notify_type"] = notify;
+        }
+        Reg.isFromHintNotify = Reg.isFromStickManNotify = Reg.isFromChallengeNotify = false;
+        SceneNavigator.mIsChallenge = false;
+        Host.Boot(Resources, dataFolder, scene);
+        return dataFolder;
+    }
+}
