@@ -37,6 +37,11 @@ public partial class AdPayCallback : MonoBehaviour
                     callback = null;
                 }
             }
+            else
+            {
+                callback = null;
+                Controllers.PaymentController.Instance.SendMessage("PaymentFailure", result);
+            }
         }
     }
 

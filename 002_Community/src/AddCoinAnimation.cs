@@ -24,8 +24,8 @@ public class AddCoinAnimation : MonoBehaviour
         }
         Debug.Log("+++ AddCoinAnimation: " + AddCoins + " coins, " + animCoinCount + " flying");
         coin.position = isPositionCenter ? Vector3.zero : startPosition;
-        var counter = GameObject.Find("CoinImage");
-        Vector3 target = counter != null ? counter.transform.position : Vector3.zero;
+        var counters = CoinSetter.CoinTransforms;
+        Vector3 target = counters.Count > 0 ? counters[counters.Count - 1].position : Vector3.zero;
         coin.DOMove(target, FlyDuration).SetUpdate(true).OnComplete(() =>
         {
             Reg.EventDispatcher.DispatchEvent(new AppEvent("add_coins_anim_end"));

@@ -26,4 +26,19 @@ public static class AppInterstialAd
             Evledex4Unity.Instance.AndroidFullAd(position.ToString());
         }
     }
+
+    public static bool isAdLoaded(AD_POSITION position)
+    {
+        return isAdLoaded((int)position);
+    }
+
+    public static void LoadAd(AD_POSITION position)
+    {
+        LoadAd((int)position);
+    }
+
+    public static void ShowAd(AD_POSITION position)
+    {
+        ShowAd((int)position);
+    }
 }

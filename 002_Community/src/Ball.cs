@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The level's player ball.
+/// The level's player ball: it sleeps until the first line is drawn (GameController.WakeUpBall),
+/// wins on touching the target star, fails on touching danger, catches coins and takes the
+/// gravity of the gravity zones it enters.
 /// </summary>
 public class Ball : MonoBehaviour
 {
@@ -12,15 +14,21 @@ public class Ball : MonoBehaviour
     [SerializeField]
     protected ParticleSystem failParticlePrefab;
 
+    private bool isFinish;
+
     void Awake()
     {
         Instance = this;
+        // the portal, the gravity zones and the scene skin know the ball by this tag
+        gameObject.tag = "Player";
         MyRigidBody = GetComponent<Rigidbody2D>();
         SetupFailParticle();
+        Reg.EventDispatcher.AddEventListener<AppEvent<float>>("change_gravity_scale", OnGravityScaleChanged);
     }
 
     void OnDestroy()
     {
+        Reg.EventDispatcher.RemoveEventListener<AppEvent<float>>("change_gravity_scale", OnGravityScaleChanged);
         Instance = null;
     }
 
@@ -31,5 +39,57 @@ public class Ball : MonoBehaviour
         {
             failParticlePrefab = particle;
         }
+    }
+
+    private void OnGravityScaleChanged(AppEvent<float> evt)
+    {
+        Debug.Log("+++ Ball gravity scale " + evt.data);
+        MyRigidBody.gravityScale = evt.data;
+    }
+
+    void OnTriggerEnter2D(Collider2D other)
+    {
+        OnTouched(other.gameObject);
+    }
+
+    void OnCollisionEnter2D(Collision2D other)
+    {
+        OnTouched(other.gameObject);
+    }
+
+    private void OnTouched(GameObject other)
+    {
+        if (isFinish)
+            return;
+        if (other.GetComponent<TargetStar>() != null)
+        {
+            isFinish = true;
+            Debug.Log("+++ Ball reached the target");
+            Reg.EventDispatcher.DispatchEvent(new AppEvent("show_star_win"));
+            Reg.EventDispatcher.DispatchEventWith("game_over", true);
+        }
+        else if (other.CompareTag("Danger"))
+        {
+            OnFail();
+        }
+        else if (other.GetComponent<TargetCoin>() != null)
+        {
+            Reg.EventDispatcher.DispatchEventWith("catch_coin", other);
+        }
+    }
+
+    private void OnFail()
+    {
+        isFinish = true;
+        Debug.Log("+++ Ball touched danger");
+        SoundHelper.GameOver();
+        gameObject.SetActive(false);
+        if (failParticlePrefab != null)
+        {
+            var explosion = Instantiate(failParticlePrefab, transform.position, Quaternion.identity);
+            explosion.Play();
+            Destroy(explosion.gameObject, 1);
+        }
+        Reg.EventDispatcher.DispatchEventWith("game_over", false);
     }
 }

@@ -64,6 +64,79 @@ public static class CPlayerPrefs
         Save();
     }
 
+    public static void RecordSuperBundleEntryShowCount()
+    {
+        SetInt("super_bundle_entry_show_count", GetInt("super_bundle_entry_show_count", 0) + 1);
+        Save();
+    }
+
+    // Whether the challenge list has news the player has not seen yet (until the list is opened).
+    public static bool IsChallengeNewChange()
+    {
+        return !GetBool("challenge_new_change_read");
+    }
+
+    public static void SetChallengeNewChangeRead()
+    {
+        SetBool("challenge_new_change_read", true);
+        Save();
+    }
+
+    // True until the player has pressed play for the first time.
+    public static bool IsFirstTimePlay()
+    {
+        return GetBool("first_time_play", true);
+    }
+
+    public static void SetFirstTimePlay(bool isFirstTime)
+    {
+        SetBool("first_time_play", isFirstTime);
+        Save();
+    }
+
+    // Free boosts of the stage won from the spin, scratch cards and guides.
+    public static int GetFreeBoostTimes()
+    {
+        return GetInt("free_boost_times", 0);
+    }
+
+    public static void AddFreeBoostTimes(int times)
+    {
+        SetInt("free_boost_times", Mathf.Max(0, GetFreeBoostTimes() + times));
+        Save();
+    }
+
+    // The float pig comes back a minute after it last showed.
+    public static bool IsShowFloatPig()
+    {
+        return TimeUtil.GetCurentUnixTimeStamp() - GetInt("float_pig_show_time", 0) >= 60;
+    }
+
+    public static void RecordFloatPigShowTime()
+    {
+        SetInt("float_pig_show_time", TimeUtil.GetCurentUnixTimeStamp());
+        Save();
+    }
+
+    // Cleared once the coin shop has been opened and closed.
+    public static void SetFirstTimeOpenShop(bool isFirstTime)
+    {
+        SetBool("first_time_open_shop", isFirstTime);
+        Save();
+    }
+
+    // Whether the stage's item upgrade guide has been shown (it shows once).
+    public static bool IsShowStageUpgradeGuide()
+    {
+        return GetBool("stage_upgrade_guide_shown");
+    }
+
+    public static void SetStageGuideShow(bool shown)
+    {
+        SetBool("stage_upgrade_guide_shown", shown);
+        Save();
+    }
+
     public static bool EverShowEraserGuide()
     {
         return GetBool("ever_show_eraser_guide");
@@ -72,6 +145,13 @@ public static class CPlayerPrefs
     public static bool IsSuperiorBundleGuideShow()
     {
         return GetBool("superior_bundle_guide_show");
+    }
+
+    // Whether the player has ever paid for a hint.
+    public static void SetUsedHint(bool used)
+    {
+        SetBool("used_hint", used);
+        Save();
     }
 
     // The interstitial interval of the config has passed since the last interstitial ad.

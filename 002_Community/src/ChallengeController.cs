@@ -349,7 +349,7 @@ public class ChallengeController : BasePageController
     {
         if (null != ball)
         {
-            BallManager.Instance.SetBallEffect(ball.gameObject, BallManager.Instance.CurrentBallType != BallType.Ball_Fire_Purple ? BallType.Ball_Fire_Red : BallType.Ball_Fire_Purple);
+            BallManager.Instance.SetBallEffect(ball.gameObject, BallManager.Instance.CurrentBallType != BallType.Ball_Fire_Purple ? BallType.Ball_Fire : BallType.Ball_Fire_Purple);
         }
     }
 

@@ -83,6 +83,15 @@ public class ChapterClearDialog : Dialog<ChapterClearDialogContext>
     private bool isRewarded;
     private int rewardAfterVideo = 200;
 
+    // Shown when the win page moves on from a chapter's last level: the next chapter opens when this
+    // one holds the stars it asks for (or was unlocked already); else the stars still missing.
+    public static void ShowForChapter(ChapterInfo chapter) {
+        int missing = System.Math.Max(0, chapter.unlockNextChapterStarNum - chapter.Star);
+        bool isToNextChapter = missing == 0 || GameRecord.StarInfo.maxUnlockedChapter > chapter.id;
+        DialogUtil.ShowDialogWithContext("ChapterClearDialog", new ChapterClearDialogContext(chapter, isToNextChapter,
+            chapter.Star, isToNextChapter ? 0 : missing, chapter.LevelCount * 3));
+    }
+
     public override void Show() {
         base.Show();
 
@@ -201,7 +210,7 @@ public class ChapterClearDialog : Dialog<ChapterClearDialogContext>
     }
 
     public void OnReviewButtonClicked() {
-        SceneNavigator.GotoLevelList(autoPlay: false, levelToFocus: GameRecord.CurrentLevel);
+        SceneNavigator.GotoLevelList(false, GameRecord.CurrentLevel);
         Close();
     }
 
@@ -216,7 +225,7 @@ public class ChapterClearDialog : Dialog<ChapterClearDialogContext>
     }
 
     public void OnBackClicked() {
-        SceneNavigator.GotoLevelList(autoPlay: false, levelToFocus: GameRecord.CurrentLevel);
+        SceneNavigator.GotoLevelList(false, GameRecord.CurrentLevel);
         Close();
     }
 

@@ -59,6 +59,7 @@ public class ChapterListController : BasePageController {
         SlideIn();
 
         CoinSetter.isPositionRight = true;
+        ShowWelcomDialog();
     }
 
     private void ShowWelcomDialog()
@@ -260,6 +261,7 @@ public class ChapterListController : BasePageController {
     }
 
     void Update () {
+        base.Update();
 
         if (Evledex4Unity.Instance.curIconName.Equals("unlock_icon") && Evledex4Unity.Instance.CheckInVideoIconArea())
         {

@@ -23,6 +23,20 @@ public static class CollectionHelper
     }
 
     /// <summary>
+    /// Puts the list in a random order (Fisher-Yates).
+    /// </summary>
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            T tmp = list[i];
+            list[i] = list[j];
+            list[j] = tmp;
+        }
+    }
+
+    /// <summary>
     /// A random element, or the default value for a null or empty array.
     /// </summary>
     public static T GetRandomItem<T>(T[] array)

@@ -246,6 +246,7 @@ public class GameRecord
                 if (record.coins > 0)
                 {
                     CoinsVolume = record.coins;
+                    PlayerPrefs.SetInt(PREF_COINS_VOLUME, record.coins);
                 }
 
                 var challengeInfo = ChallengeInfos.Instance;

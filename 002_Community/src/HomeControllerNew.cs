@@ -5,7 +5,7 @@ using System.Collections;
 using DG.Tweening;
 using SimpleJSON;
 
-public class HomeControllerNew : BasePageController
+public class HomeControllerNew : HomeController
 {
     [SerializeField]
     private Button stickmanEntryButton;

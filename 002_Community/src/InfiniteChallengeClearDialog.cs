@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Reg;
+using static Reg;
 public class InfiniteChallengeClearDialog : Dialog<InfiniteChallengeClearDialogContext> {
 
 

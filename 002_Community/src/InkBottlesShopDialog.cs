@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Reg;
+using static Reg;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -16,7 +16,7 @@ public class LocalizedText : MonoBehaviour
     private static JSONNode table;
     private static JSONNode defaultTable;
 
-    public static string Language = DefaultLanguage;
+    public static string Language { get { return LanguageManager.Instance.CurrentLang; } }
 
     public static string Text(string key)
     {
@@ -56,8 +56,19 @@ public class LocalizedText : MonoBehaviour
         SetLocalizedText();
     }
 
+    public void SetKey(string newKey)
+    {
+        key = newKey;
+        SetLocalizedText();
+    }
+
     public void SetLocalizedText()
     {
+        // layouts.txt sets no strings: a text placed there without a key is keyed by its object's name
+        if (string.IsNullOrEmpty(key))
+        {
+            key = name;
+        }
         var text = GetComponent<Text>();
         if (text != null && !string.IsNullOrEmpty(key))
         {

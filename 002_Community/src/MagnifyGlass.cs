@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Reg;
+using static Reg;
 
 // Copy the mouse position to a magnify lens; draws it at a magnified size.
 public class MagnifyGlass : MonoBehaviour

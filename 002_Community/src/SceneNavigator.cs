@@ -91,7 +91,7 @@ public class SceneNavigator
         }
     }
 
-	public static void GotoSettings(bool forward) {
+	public static void GotoSettings(bool forward = true) {
         Debug.Log ("+++ SceneNavigator_GotoSettings");
         Evledex4Unity.Instance.NoCompleteHideIcon();
         if (TransitionHelper.Instance.IsTransitionAnimating()) {

@@ -1,11 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using EventDispatcher;
-using DialogManager;
-using Ads;
 using System;
-using Obrevel;
-using Ixsalix.PageManager;
 
 public class ScratcherCardItem : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using DG.Tweening;
-using Reg;
+using static Reg;
+using Controllers;
 using UnityEngine;
 using UnityEngine.UI;
 

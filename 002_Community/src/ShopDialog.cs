@@ -354,7 +354,7 @@ public class ShopDialog : Dialog
         Debug.LogError("Shop OnPayFailure ");
     }
 
-    public static void ShowDialog(bool isPositionRight)
+    public static void ShowDialog(bool isPositionRight = false)
     {
         ShopDialog.mIsPositionCenter = !isPositionRight;
         DialogUtil.ShowDialog("ShopDialog");

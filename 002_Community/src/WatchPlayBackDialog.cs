@@ -6,7 +6,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Reg;
+using static Reg;
 
 public class WatchPlayBackDialog : Dialog<WatchPlayBackDialogContext>
 {

@@ -56,10 +56,10 @@ public class WelcomeBackDialog : Dialog
 	public override void Show()
 	{
 		base.Show();
-		Reg.EventDispatcher.AddEventListener("loginVideoRewarded", OnVideoReward);
-		Reg.EventDispatcher.AddEventListener("loginVideoLoaded", OnVideoLoaded);
-		Reg.EventDispatcher.AddEventListener("loginVideoClosed", OnVideoClosed);
-		Reg.EventDispatcher.AddEventListener("add_coins_anim_end", OnAddCoinAnimEnd);
+		Reg.EventDispatcher.AddEventListener<AppEvent<string>>("loginVideoRewarded", OnVideoReward);
+		Reg.EventDispatcher.AddEventListener<AppEvent>("loginVideoLoaded", OnVideoLoaded);
+		Reg.EventDispatcher.AddEventListener<AppEvent>("loginVideoClosed", OnVideoClosed);
+		Reg.EventDispatcher.AddEventListener<AppEvent>("add_coins_anim_end", OnAddCoinAnimEnd);
 		if (Reg.isFromLoginReward)
 		{
 			initReward = 100;
@@ -183,9 +183,9 @@ public class WelcomeBackDialog : Dialog
 
 	private void OnDestroy()
 	{
-		Reg.EventDispatcher.RemoveEventListener("loginVideoRewarded", OnVideoReward);
-		Reg.EventDispatcher.RemoveEventListener("loginVideoLoaded", OnVideoLoaded);
-		Reg.EventDispatcher.RemoveEventListener("loginVideoClosed", OnVideoClosed);
-		Reg.EventDispatcher.RemoveEventListener("add_coins_anim_end", OnAddCoinAnimEnd);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent<string>>("loginVideoRewarded", OnVideoReward);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent>("loginVideoLoaded", OnVideoLoaded);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent>("loginVideoClosed", OnVideoClosed);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent>("add_coins_anim_end", OnAddCoinAnimEnd);
 	}
 }

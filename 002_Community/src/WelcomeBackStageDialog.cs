@@ -73,10 +73,10 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 	public override void Show()
 	{
 		base.Show();
-		Reg.EventDispatcher.AddEventListener("loginVideoRewarded", OnVideoReward);
-		Reg.EventDispatcher.AddEventListener("loginVideoLoaded", OnVideoLoaded);
-		Reg.EventDispatcher.AddEventListener("loginVideoClosed", OnVideoClosed);
-		Reg.EventDispatcher.AddEventListener("add_coins_anim_end", OnAddCoinAnimEnd);
+		Reg.EventDispatcher.AddEventListener<AppEvent<string>>("loginVideoRewarded", OnVideoReward);
+		Reg.EventDispatcher.AddEventListener<AppEvent>("loginVideoLoaded", OnVideoLoaded);
+		Reg.EventDispatcher.AddEventListener<AppEvent>("loginVideoClosed", OnVideoClosed);
+		Reg.EventDispatcher.AddEventListener<AppEvent>("add_coins_anim_end", OnAddCoinAnimEnd);
 		if (Time.timeScale > 0.1f)
 		{
 			resumeTimeOnClose = true;
@@ -296,15 +296,15 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 		tweener.Kill();
 		tweener = null;
 		base.Close();
-		Reg.OnShowFloatPig();
+		Reg.OnShowFloatPig.Invoke();
 	}
 
 	private void OnDestroy()
 	{
-		Reg.EventDispatcher.RemoveEventListener("loginVideoRewarded", OnVideoReward);
-		Reg.EventDispatcher.RemoveEventListener("loginVideoLoaded", OnVideoLoaded);
-		Reg.EventDispatcher.RemoveEventListener("loginVideoClosed", OnVideoClosed);
-		Reg.EventDispatcher.RemoveEventListener("add_coins_anim_end", OnAddCoinAnimEnd);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent<string>>("loginVideoRewarded", OnVideoReward);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent>("loginVideoLoaded", OnVideoLoaded);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent>("loginVideoClosed", OnVideoClosed);
+		Reg.EventDispatcher.RemoveEventListener<AppEvent>("add_coins_anim_end", OnAddCoinAnimEnd);
 		if (!Dialog.HasDialogShowing() || resumeTimeOnClose)
 		{
 			Time.timeScale = 1f;

@@ -853,6 +853,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
     private void OnVideoUploaded(AppEvent evt)
     {
+        shareContainerTweener = DG.Tweening.DOTween.Sequence();
         float shareContainerPosY = shareContainer.anchoredPosition.y;
         float moreSolutionButtonPosOffsetY = shareContainer.sizeDelta.y + 40;
         shareContainerTweener.Join(shareContainer.DOAnchorPosX(shareContainer.anchoredPosition.x + (Screen.width / 2) + (shareContainer.sizeDelta.x / 2), 1.2f).SetEase(Ease.OutBack));
@@ -1029,7 +1030,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
             //从最后一关进入下一个chapter
         else if (!GameRecord.IsTutorialLevel(GameRecord.CurrentLevel) && GameRecord.CurrentLevel == GameRecord.CurrentChapter.GetLastLevel())
         {
-            SceneNavigator.GotoLevel(GameRecord.CurrentLevel + 1, true);
+            ChapterClearDialog.ShowForChapter(GameRecord.CurrentChapter);
             Reg.isShowNewChapterInfo = true;
             GameRecord.retryCount = 0;
         }
@@ -1051,7 +1052,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
         Close();
         LogAdFirebaseFunnelEvent();
-        UserBehaviorUtil.TrackUserBehavior("win", "next", levelName);
+        UserBehaviorUtil.TrackUserBehavior("win", "next", true);
 
         string eventName = "next";
         JSONObject jsonObject = new JSONObject();

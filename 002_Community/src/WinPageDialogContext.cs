@@ -1,8 +1,6 @@
-using BridgeOperation;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using RenmeTra.Listener;
 
 public class WinPageDialogContext : DialogContext
 {

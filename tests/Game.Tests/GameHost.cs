@@ -33,8 +33,11 @@ public static class GameHost
             extras["notify_type"] = notify;
         }
         Reg.isFromHintNotify = Reg.isFromStickManNotify = Reg.isFromChallengeNotify = false;
+        Reg.isFromRewardNotify = Reg.isFromVideoCommentNotify = Reg.isFromSuperBundleNotify = false;
         SceneNavigator.mIsChallenge = false;
         Host.Boot(Resources, dataFolder, scene);
+        // The platform bridge starts with the app (Splash does it first).
+        Evledex4Unity.Instance.CloseBanner();
         return dataFolder;
     }
 }

@@ -1,9 +1,7 @@
-using Reg;
+using static Reg;
 using UnityEngine;
-using Models;
 using DG.Tweening;
 using LitJson;
-using Dispatch;
 
 namespace Controllers
 {

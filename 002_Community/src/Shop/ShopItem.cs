@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Obrevel;
-using EventDispatcher;
 using System;
 
 namespace Shop {

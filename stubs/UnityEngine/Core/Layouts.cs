@@ -148,6 +148,11 @@ namespace UnityEngine
                 }
                 foreach (var cn in l.comps)
                 {
+                    if (cn == "inactive")
+                    {
+                        go.activeSelfField = false;  // saved inactive in the scene or prefab
+                        continue;
+                    }
                     var t = FindType(cn);
                     if (t == null)
                     {
@@ -160,7 +165,7 @@ namespace UnityEngine
             }
             // Fields link to what the same scene or prefab holds, as its references in Unity would.
             var outer = built;
-            built = roots;
+            built = roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(x => x.gameObject).ToList();
             try { foreach (var c in comps) FillFields(c, c.go, 0); }
             finally { built = outer; }
             return roots;
@@ -219,10 +224,11 @@ namespace UnityEngine
 
         static List<GameObject> built = new List<GameObject>();
 
-        // An object of the scene or prefab being built: by the field's name, or the only one carrying the component.
+        // An object that layouts.txt gave the scene or prefab being built (not a blank made for a field): by the
+        // field's name, or the only one carrying the component.
         static object Existing(Type t, string name)
         {
-            var all = built.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(x => x.gameObject).ToList();
+            var all = built;
             var named = all.FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase));
             if (t == typeof(GameObject)) return named;
             if (typeof(Transform).IsAssignableFrom(t)) return named?.GetComponent(t);
@@ -255,7 +261,10 @@ namespace UnityEngine
                 if (asset == null) Debug.LogError("layouts.txt: " + holder.Name + "." + name + " = " + link + ": not found");
                 return asset;
             }
-            Lookup(lengths, holder, name, out int n);
+            bool counted = Lookup(lengths, holder, name, out int n);
+            bool isList = t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+            // "<Type>.<field> = 0": what the scene or prefab holds, else left empty (no blank), as in a prefab.
+            if (counted && n == 0 && !t.IsArray && !isList) return typeof(Object).IsAssignableFrom(t) ? Existing(t, name) : null;
             if (t.IsArray)
             {
                 var et = t.GetElementType();
@@ -267,7 +276,7 @@ namespace UnityEngine
                 }
                 return a;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (isList)
             {
                 var et = t.GetGenericArguments()[0];
                 var list = (IList)Activator.CreateInstance(t);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine API), written for this port: inspector and component attributes
-// (markers only; A1's serialized-field filling reads SerializeField).
+// (markers; the layouts' serialized-field filling reads SerializeField, RequireComponent is read for RectTransform).
 using System;
 
 namespace UnityEngine

@@ -5,7 +5,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [System.Serializable]
     public abstract class UnityEventBase
@@ -14,7 +13,6 @@ namespace UnityEngine.Events
         protected readonly List<System.Delegate> listeners = new List<System.Delegate>();
 
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() => 0;
         protected void Add(System.Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(System.Delegate d) { listeners.Remove(d); }
         // a copy, so listeners may remove themselves (or add others) while being called

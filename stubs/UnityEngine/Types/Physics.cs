@@ -45,7 +45,7 @@ namespace UnityEngine
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        public virtual bool OverlapPoint(Vector2 point) => false;
+        internal virtual bool OverlapPoint(Vector2 point) => false;
 
         // world-space outline used by the segment test (circles answer it themselves)
         internal virtual List<Vector2[]> WorldPaths() => new List<Vector2[]>();
@@ -107,7 +107,7 @@ namespace UnityEngine
             return ToWorld(new[] { new Vector2(-hx, -hy), new Vector2(hx, -hy), new Vector2(hx, hy), new Vector2(-hx, hy) });
         }
 
-        public override bool OverlapPoint(Vector2 point) => InPolygon(point, Corners());
+        internal override bool OverlapPoint(Vector2 point) => InPolygon(point, Corners());
         internal override List<Vector2[]> WorldPaths() => new List<Vector2[]> { Corners() };
     }
 
@@ -118,7 +118,7 @@ namespace UnityEngine
         Vector2 Center => transform.TransformPoint(offset);
         float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); } }
 
-        public override bool OverlapPoint(Vector2 point) => (point - Center).sqrMagnitude <= WorldRadius * WorldRadius;
+        internal override bool OverlapPoint(Vector2 point) => (point - Center).sqrMagnitude <= WorldRadius * WorldRadius;
         internal override List<Vector2[]> WorldPaths() => new List<Vector2[]>();
 
         internal override float Linecast(Vector2 a, Vector2 b)
@@ -153,7 +153,7 @@ namespace UnityEngine
             paths[index] = (Vector2[])path.Clone();
         }
 
-        public override bool OverlapPoint(Vector2 point)
+        internal override bool OverlapPoint(Vector2 point)
         {
             foreach (var p in WorldPaths())
                 if (p.Length > 2 && InPolygon(point, p))

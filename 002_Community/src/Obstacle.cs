@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// A part of a challenge target (ChallengeItem) that the ball scores on; what a hit scores depends
+/// on the part (ChallengeController.OnObstacleTouched).
+/// </summary>
+public class Obstacle : MonoBehaviour
+{
+    public enum Part
+    {
+        Body,
+        Head,
+        PolePoint,
+    }
+
+    public ChallengeItem target;
+
+    public Part part;
+
+    private void Awake()
+    {
+        // ChallengeBall scores on objects tagged "Finish"; every target part is one.
+        gameObject.tag = "Finish";
+    }
+}
