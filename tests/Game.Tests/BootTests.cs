@@ -12,6 +12,7 @@ public class BootTests
         Assert.Equal(UserStrategy.GetHomeSceneName(), Host.ActiveSceneName);
         Assert.NotNull(AdVedioCallBack.Instance);
 
+        GameRecord.StarInfo = new StarInfos();
         GameRecord.StarInfo.UpdateStarInfo(6, 2);
         GameRecord.Save();
         int launches = PlayerPrefs.GetInt("us_launch_count");

@@ -6,6 +6,7 @@ public class GameRecordTests
     public GameRecordTests()
     {
         GameHost.Boot();
+        GameRecord.StarInfo = new StarInfos();
     }
 
     [Fact]

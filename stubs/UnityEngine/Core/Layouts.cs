@@ -83,7 +83,8 @@ namespace UnityEngine
         {
             var own = lines.Where(l => l.key == name).ToList();
             if (own.Count > 0) return own;
-            foreach (var k in keys.Where(k => k.Contains("*")))
+            // The most specific pattern (the longest) serves the scene, e.g. Level91* before Level*.
+            foreach (var k in keys.Where(k => k.Contains("*")).OrderByDescending(k => k.Length))
                 if (Regex.IsMatch(name, "^" + Regex.Escape(k).Replace("\\*", ".*") + "$"))
                     return lines.Where(l => l.key == k).ToList();
             return own;
