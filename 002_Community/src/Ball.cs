@@ -19,8 +19,6 @@ public class Ball : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        // the portal, the gravity zones and the scene skin know the ball by this tag
-        gameObject.tag = "Player";
         MyRigidBody = GetComponent<Rigidbody2D>();
         SetupFailParticle();
         Reg.EventDispatcher.AddEventListener<AppEvent<float>>("change_gravity_scale", OnGravityScaleChanged);

@@ -34,7 +34,6 @@ public class BlockSpawner : MonoBehaviour
             var position = new Vector3(side * Spawner.TargetX * (i + 1) / (count + 1), Random.Range(ballY + 2f, ballY + 5f), 0);
             var block = Instantiate(blockPrefab, position, Quaternion.identity, transform);
             block.name = "Block" + (i + 1);
-            block.tag = "Danger";
             blocks.Add(block);
         }
         return blocks;

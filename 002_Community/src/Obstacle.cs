@@ -16,10 +16,4 @@ public class Obstacle : MonoBehaviour
     public ChallengeItem target;
 
     public Part part;
-
-    private void Awake()
-    {
-        // ChallengeBall scores on objects tagged "Finish"; every target part is one.
-        gameObject.tag = "Finish";
-    }
 }

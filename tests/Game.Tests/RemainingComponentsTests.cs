@@ -67,8 +67,6 @@ public class RemainingComponentsTests
         GameHost.Boot("Home");
         Host.RunFrames(2);
         // the scene's tags, which layouts.txt does not state
-        GameObject.Find("Ground").tag = "Ground";
-        GameObject.Find("Finish").tag = "Finish";
         var ball = GameObject.Find("HomeBall");
 
         Assert.Null(Host.Contact("HomeBall", "Ground"));

@@ -154,6 +154,11 @@ namespace UnityEngine
                         go.activeSelfField = false;  // saved inactive in the scene or prefab
                         continue;
                     }
+                    if (cn.StartsWith("tag="))
+                    {
+                        go.tag = cn.Substring(4);
+                        continue;
+                    }
                     var t = FindType(cn);
                     if (t == null)
                     {
