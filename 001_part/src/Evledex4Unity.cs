@@ -124,7 +124,7 @@ public class Evledex4Unity
 
     public void AndroidFullAd(String type)
     {
-        if(PlayerPrefs.GetInt("IS_ADS_FREE", 0) == 1)
+        if(PlayerPrefs.GetInt("IS_ADS_FREE", 0) == 1 || !"00:00".Equals(CPlayerPrefs.GetNoAdsTimeLeft()))
         {
             Debug.Log("+++ FullAd: " + type + " is Free");
             return;

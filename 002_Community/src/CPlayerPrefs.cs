@@ -154,9 +154,57 @@ public static class CPlayerPrefs
         Save();
     }
 
+    // The remove-ads offer: the first time it gives its time free, later by a video. Each grant
+    // adds 5 minutes (NoAdsSeconds) from now, or from the end of the time still left.
+    private const int NoAdsSeconds = 5 * 60;
+
+    public static bool IsNoAdsFirstTime()
+    {
+        return GetBool("no_ads_first_time", true);
+    }
+
+    public static void SetNoAdsFirstTime(bool isFirstTime)
+    {
+        SetBool("no_ads_first_time", isFirstTime);
+        Save();
+    }
+
+    public static void AddNoAdsEndTime()
+    {
+        int now = TimeUtil.GetCurentUnixTimeStamp();
+        SetInt("no_ads_end_time", Mathf.Max(now, GetInt("no_ads_end_time", 0)) + NoAdsSeconds);
+        Save();
+    }
+
+    // The no-ads time left as "mm:ss"; "00:00" once it has run out.
+    public static string GetNoAdsTimeLeft()
+    {
+        int left = Mathf.Max(0, GetInt("no_ads_end_time", 0) - TimeUtil.GetCurentUnixTimeStamp());
+        return string.Format("{0:00}:{1:00}", left / 60, left % 60);
+    }
+
     // The interstitial interval of the config has passed since the last interstitial ad.
     public static bool IsOverInterstialInterval()
     {
         return TimeUtil.GetCurentUnixTimeStamp() - GetInt("last_interstial_time", 0) >= ConfigController.GetInterstialInterval();
+    }
+
+    // FreeCoinsGiftDialog's free coins come back 10 minutes after they were taken.
+    public static void AddFreeCoinsEndTime()
+    {
+        SetInt("free_coins_end_time", TimeUtil.GetCurentUnixTimeStamp() + 600);
+        Save();
+    }
+
+    public static bool IsInFreeCoinsTime()
+    {
+        return GetInt("free_coins_end_time", 0) > TimeUtil.GetCurentUnixTimeStamp();
+    }
+
+    // The wait left as mm:ss.
+    public static string GetFreeCoinsTimeLeft()
+    {
+        int left = Mathf.Max(0, GetInt("free_coins_end_time", 0) - TimeUtil.GetCurentUnixTimeStamp());
+        return string.Format("{0:D2}:{1:D2}", left / 60, left % 60);
     }
 }

@@ -111,7 +111,7 @@ public class GiftRemindDialog : Dialog<GiftRemindDialogContext>
 
 		bool isAdLoaded = AppHintRewardAd.FloatLuckySpin.IsLoadedWhenShow();
 
-		if (dialogContext.Type == GiftType.Ball || dialogContext.Type == GiftType.EffectBall || dialogContext.Type == GiftType.Ball_RandomCoin)
+		if (dialogContext.Type == GiftType.Ball || dialogContext.Type == GiftType.EffectBall || dialogContext.Type == GiftType.Ball_RandomCoin || dialogContext.Type == GiftType.GiftType_UnlockBall)
 		{
             // A specific ball is shown only when the gift came from a notification and names a
             // non-Normal ball; otherwise the currently selected ball is shown.

@@ -182,6 +182,8 @@ public static class PlatformUtils
     public static void RecordLastPlayChalllengeTime() { Debug.Log("+++ Analytics last_play_challenge_time"); }
     public static void RequestNotificationOnLevelStart(int level) { Debug.Log("+++ Notification on level start: " + level); }
     public static void performHapticFeedback() { Debug.Log("+++ Haptic feedback"); }
+    // The phone's notification permission request (native), logged.
+    public static void RequestNotification() { Debug.Log("+++ Notification permission requested"); }
 
     // The community (a game server, not rebuilt) is the stand-in Leaderboard.CommunityServer: the plays
     // uploaded from here, kept per real level id; the signed-in player's name goes with them.
@@ -238,7 +240,31 @@ public static class PlatformUtils
     private static void Pay(int payId, string sku)
     {
         Evledex4Unity.Instance.Pay(payId, sku);
-        AdPayCallback.Instance.SetCallback(paidSku => Controllers.PaymentController.Instance.SendMessage("PaymentSuccess", paidSku));
+        AdPayCallback.Instance.SetCallback(paidSku =>
+        {
+            RecordPaid(paidSku);
+            Controllers.PaymentController.Instance.SendMessage("PaymentSuccess", paidSku);
+        });
+    }
+
+    // What the billing side keeps of a paid product, before the game hears of it: the weekly
+    // subscription (VIP), ad removal, the superior bundle.
+    private static void RecordPaid(string sku)
+    {
+        if (sku == Controllers.PaymentController.SKU_WEEKLY_CARD)
+        {
+            PlayerPrefs.SetInt("weekly_subscribe_unlocked", 1);
+            Controllers.PaymentController.Instance.SendMessage("VIPSubscribeSuccess");
+        }
+        else if (sku == "no_ads" || sku == "remove_ads_discount")
+        {
+            Evledex4Unity.Instance.SetAdFree();
+        }
+        else if (sku.EndsWith("superior_bundle"))
+        {
+            PlayerPrefs.SetInt("superior_bundle_unlocked", 1);
+        }
+        PlayerPrefs.Save();
     }
 
     public static void showToastAndroid(string msg)

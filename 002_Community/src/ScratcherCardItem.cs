@@ -41,6 +41,7 @@ public class ScratcherCardItem : MonoBehaviour
 
     int rewardCoin;
     bool isRewarded;
+    bool isScratched;
 
     void Start()
     {
@@ -250,6 +251,17 @@ public class ScratcherCardItem : MonoBehaviour
             }, 1.5f, null));
         }
     }
+
+    // The scratch-off layer of the card (under its video mask) reports it scratched clear, once:
+    // the card hands out its prize as a get_reward of its price does.
+    public void OnScratched()
+    {
+        if (isScratched || (videoMaskImg != null && videoMaskImg.gameObject.activeSelf))
+            return;
+        isScratched = true;
+        OnGetReward(new AppEvent<int>("get_reward", CostCoin));
+    }
+
     public void OnVideoClicked()
     {
         Debug.Log("+++ScratcherCardItem_OnVideoClicked");

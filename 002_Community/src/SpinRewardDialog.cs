@@ -244,9 +244,9 @@ public class SpinRewardDialog : Dialog<SpinRewardDialogContext> {
         Debug.Log("+++SpinRewardDialog_OnSpinClicked ");
         Evledex4Unity.Instance.ShowVideoAd("18");
         AdVedioCallBack.Instance.SetCallback(() => {
+            RemoveSmallCoinsChance();
             this.Spin();
             items[selectedItemIndex].Reset();
-            RemoveSmallCoinsChance();
             return;
         });
         

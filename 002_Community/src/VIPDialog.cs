@@ -8,7 +8,7 @@
  * time scale.
  */
 using DG.Tweening;
-using Reg;
+using static Reg;
 using UnityEngine;
 using UnityEngine.UI;
 

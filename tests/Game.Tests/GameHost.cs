@@ -32,8 +32,15 @@ public static class GameHost
         {
             extras["notify_type"] = notify;
         }
-        Reg.isFromHintNotify = Reg.isFromStickManNotify = Reg.isFromChallengeNotify = false;
-        Reg.isFromRewardNotify = Reg.isFromVideoCommentNotify = Reg.isFromSuperBundleNotify = false;
+        // Reg's flags start as in a new process.
+        foreach (var field in typeof(Reg).GetFields(BindingFlags.Public | BindingFlags.Static))
+        {
+            if (!field.IsInitOnly && !field.IsLiteral && (field.FieldType == typeof(bool) || field.FieldType == typeof(int)))
+            {
+                field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : 0);
+            }
+        }
+        Reg.rareStickmanItem = null;
         SceneNavigator.mIsChallenge = false;
         Host.Boot(Resources, dataFolder, scene);
         // The platform bridge starts with the app (Splash does it first).

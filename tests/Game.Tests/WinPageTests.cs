@@ -90,7 +90,8 @@ public class WinPageTests : System.IDisposable
         Assert.Equal("Need more stars", Text("ChapterClearDialog/topArea/statusText"));
         Assert.Equal("400", Text("coinCostText"));
 
-        GameRecord.AddCoins(500 - (int)GameRecord.CoinsVolume);
+        GameRecord.CostCoins(GameRecord.CoinsVolume);
+        GameRecord.AddCoins(500);
         Assert.Null(Host.Send("ChapterClearDialog", "OnUnlockWithCoinButtonClicked", null));
         Host.RunFrames(30);
         Assert.Equal(100, GameRecord.CoinsVolume);

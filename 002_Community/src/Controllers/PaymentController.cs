@@ -9,6 +9,9 @@ namespace Controllers
     {
         public const string SKU_WEEKLY_CARD = "week_card";
 
+        // Products whose names are the skus the billing answers with.
+        public enum PayProductList { week_card, no_ads, remove_ads_discount }
+
         private ShopItemInfo curShopItemInfo;
 
         public void GotoPayment(ShopItemInfo shopItemInfo, string source = null)
