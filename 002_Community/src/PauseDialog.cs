@@ -88,6 +88,7 @@ public class PauseDialog : Dialog<PauseDialogContext>
         panelTransform.localScale = Vector3.forward;
         panelTransform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack).SetUpdate(true);
         Time.timeScale = 0f;
+        AdVedioCallBack.Instance.startPauseTimer();
     }
 
     // 更新挑战界面显示的内容

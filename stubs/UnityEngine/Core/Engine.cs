@@ -336,7 +336,7 @@ namespace UnityEngine
                 try { s.Value(); } catch (Exception e) { Report(e); }
             }
 
-            Message("FixedUpdate");
+            if (Time.timeScale > 0) Message("FixedUpdate");  // no physics steps while time stands still, as in Unity
             Message("Update");
             RunCoroutines(false);
             RunInvokes();
