@@ -36,5 +36,4 @@ public enum BallType
     Ball26,
     Ball_Fire,
     Ball_Fire_Purple,
-    Ball_Fire_Red,
 }
