@@ -85,10 +85,6 @@ public class AudioManager : MonoSingleton<AudioManager> {
 
     public void PlayBackgroundMusic()
     {
-        if (!GameOptions.Instance.IsMusicOn)
-        {
-            return;
-        }
         if (bgmAudioSource != null && !bgmAudioSource.isPlaying)
         {
             bgmAudioSource.Play();
@@ -105,10 +101,6 @@ public class AudioManager : MonoSingleton<AudioManager> {
 
     public void PlayStageSong()
     {
-        if (!GameOptions.Instance.IsMusicOn)
-        {
-            return;
-        }
         isPlayingStageSong = true;
         if (stageSong2.isPlaying)
         {
@@ -127,10 +119,6 @@ public class AudioManager : MonoSingleton<AudioManager> {
 
     public void PlayStageSong2()
     {
-        if (!GameOptions.Instance.IsMusicOn)
-        {
-            return;
-        }
         if(!stageSong2.isPlaying && !stageSong3.isPlaying)
         {
             if (stageSong.isPlaying)

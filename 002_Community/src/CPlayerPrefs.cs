@@ -179,7 +179,13 @@ public static class CPlayerPrefs
     // The no-ads time left as "mm:ss"; "00:00" once it has run out.
     public static string GetNoAdsTimeLeft()
     {
-        int left = Mathf.Max(0, GetInt("no_ads_end_time", 0) - TimeUtil.GetCurentUnixTimeStamp());
+        return TimeLeft("no_ads_end_time");
+    }
+
+    // The time left until the end time kept under the key, as "mm:ss".
+    private static string TimeLeft(string endTimeKey)
+    {
+        int left = Mathf.Max(0, GetInt(endTimeKey, 0) - TimeUtil.GetCurentUnixTimeStamp());
         return string.Format("{0:00}:{1:00}", left / 60, left % 60);
     }
 
@@ -204,7 +210,6 @@ public static class CPlayerPrefs
     // The wait left as mm:ss.
     public static string GetFreeCoinsTimeLeft()
     {
-        int left = Mathf.Max(0, GetInt("free_coins_end_time", 0) - TimeUtil.GetCurentUnixTimeStamp());
-        return string.Format("{0:D2}:{1:D2}", left / 60, left % 60);
+        return TimeLeft("free_coins_end_time");
     }
 }

@@ -179,11 +179,11 @@ public static class PlatformUtils
         PlayerPrefs.Save();
     }
 
-    public static void RecordLastPlayChalllengeTime() { Debug.Log("+++ Analytics last_play_challenge_time"); }
-    public static void RequestNotificationOnLevelStart(int level) { Debug.Log("+++ Notification on level start: " + level); }
-    public static void performHapticFeedback() { Debug.Log("+++ Haptic feedback"); }
+    public static void RecordLastPlayChalllengeTime() { Record("last_play_challenge_time"); }
+    public static void RequestNotificationOnLevelStart(int level) { Record("notification_on_level_start", level); }
+    public static void performHapticFeedback() { Record("haptic_feedback"); }
     // The phone's notification permission request (native), logged.
-    public static void RequestNotification() { Debug.Log("+++ Notification permission requested"); }
+    public static void RequestNotification() { Record("notification_permission_requested"); }
 
     // The community (a game server, not rebuilt) is the stand-in Leaderboard.CommunityServer: the plays
     // uploaded from here, kept per real level id; the signed-in player's name goes with them.

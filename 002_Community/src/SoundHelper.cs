@@ -41,33 +41,33 @@ public static class SoundHelper
     // The stage's song: it starts with the stage, gets louder while the crowd cheers.
     public static void StartStageSong()
     {
-        Music("stage song start", audio => audio.PlayStageSong());
+        Music(GameOptions.Instance.IsMusicOn, "stage song start", audio => audio.PlayStageSong());
     }
 
     public static void StopStageSong()
     {
-        Music("stage song stop", audio => audio.StopStageSong());
+        Music(true, "stage song stop", audio => audio.StopStageSong());
     }
 
     // The stage song's second part, followed by its third.
     public static void StageSongGoHigh()
     {
-        Music("stage song high", audio => audio.PlayStageSong2());
+        Music(GameOptions.Instance.IsMusicOn, "stage song high", audio => audio.PlayStageSong2());
     }
 
     public static void StageSongGoNormal()
     {
-        Music("stage song normal", audio => audio.PlayStageSong());
+        Music(GameOptions.Instance.IsMusicOn, "stage song normal", audio => audio.PlayStageSong());
     }
 
     public static void StartBackground()
     {
-        Music("background start", audio => audio.PlayBackgroundMusic());
+        Music(GameOptions.Instance.IsMusicOn, "background start", audio => audio.PlayBackgroundMusic());
     }
 
     public static void StopBackground()
     {
-        Music("background stop", audio => audio.StopBackgroundMusic());
+        Music(true, "background stop", audio => audio.StopBackgroundMusic());
     }
 
     public static void Spin()
@@ -120,8 +120,13 @@ public static class SoundHelper
         }
     }
 
-    private static void Music(string what, System.Action<AudioManager> play)
+    // Music starts only while the music option is on; it always stops.
+    private static void Music(bool allowed, string what, System.Action<AudioManager> play)
     {
+        if (!allowed)
+        {
+            return;
+        }
         UnityEngine.Debug.Log("+++ Music: " + what);
         AudioManager audio = GetAudio();
         if (audio != null)
