@@ -12,8 +12,13 @@ public static class Program
         {
             if (args[i] == "--notify" && i + 1 < args.Length)
             {
-                // As a phone does when a notification launches the game.
-                AndroidSdk.UnityPlayer.currentActivity.intent.extras["notify_type"] = args[++i];
+                // As a phone does when a notification launches the game (a video-like one with its level).
+                var extras = AndroidSdk.UnityPlayer.currentActivity.intent.extras;
+                extras["notify_type"] = args[++i];
+                if (args[i].StartsWith("video_like:"))
+                {
+                    extras["display_level"] = args[i].Substring("video_like:".Length);
+                }
             }
             else
             {

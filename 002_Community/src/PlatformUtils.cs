@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The bridge to the phone. Toasts go through Evledex4Unity; what only the native side had is
 /// plain and local here: analytics are logged, the notification that launched the game is read
-/// from the activity's intent, remote config is absent (ConfigController uses its defaults).
+/// from the activity's intent, remote config comes from what the phone was sent (absent: defaults).
 /// </summary>
 public static class PlatformUtils
 {
@@ -44,19 +44,28 @@ public static class PlatformUtils
         return int.TryParse(ReadNotifyExtra("display_level"), out level) ? level : 0;
     }
 
+    // The remote config and switches this device was sent (the phone side's stand-in RemoteConfig).
+    private static T RemoteConfig<T>(string method, params object[] args)
+    {
+        using (var config = new AndroidJavaClass("com.unity3d.player.RemoteConfig"))
+        {
+            return config.CallStatic<T>(method, args);
+        }
+    }
+
     public static string getConfigString()
     {
-        return "";
+        return RemoteConfig<string>("getConfigString");
     }
 
     public static bool IsHideStickmanStage()
     {
-        return false;
+        return RemoteConfig<bool>("getSwitch", "hide_stickman_stage");
     }
 
     public static bool IsHideFlyPigFuncOn()
     {
-        return false;
+        return RemoteConfig<bool>("getSwitch", "hide_fly_pig");
     }
 
     // True from the day after the first launch on.

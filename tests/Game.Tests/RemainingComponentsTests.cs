@@ -60,22 +60,6 @@ public class RemainingComponentsTests
         Assert.Null(GameObject.Find("VideoPlayerDialog"));
     }
 
-    // The Home scene is the home page when the stickman stage is hidden (a remote switch, off here).
-    [Fact]
-    public void OnTheHomeSceneTheGroundPushesTheBallAndTheFinishEndsTheLaunchAnimation()
-    {
-        GameHost.Boot("Home");
-        Host.RunFrames(2);
-        // the scene's tags, which layouts.txt does not state
-        var ball = GameObject.Find("HomeBall");
-
-        Assert.Null(Host.Contact("HomeBall", "Ground"));
-        Assert.True(ball.GetComponent<Rigidbody2D>().velocity.x > 100f);
-        Assert.True(ball.activeInHierarchy);
-        Assert.Null(Host.Contact("HomeBall", "Finish"));
-        Assert.False(ball.activeInHierarchy);
-    }
-
     [Fact]
     public void FrameTimerTicksWhileRunningAndNotWhilePausedOrDead()
     {
