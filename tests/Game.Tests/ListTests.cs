@@ -85,6 +85,25 @@ public class ListTests : IDisposable
         Assert.Equal(3, GameRecord.StarInfo.maxUnlockedChapter);
     }
 
+    // A locked chapter's video icon: a tap beside it does nothing, a tap on it plays the video that opens the chapter.
+    [Fact]
+    public void TappingALockedChaptersVideoIconPlaysTheVideoThatOpensTheChapter()
+    {
+        BootChapterList();
+        Assert.Null(Host.Click("ChapterElement3"));
+        Host.RunFrames(10);
+        Host.Touch(TouchPhase.Began, 900, 1500);
+        Host.Touch(TouchPhase.Ended, 900, 1500);
+        Host.RunFrames(30);
+        Assert.Equal("ChapterList", Host.ActiveSceneName);
+
+        Host.Touch(TouchPhase.Began, 300, 200);
+        Host.Touch(TouchPhase.Ended, 300, 200);
+        Host.RunFrames(60);
+        Assert.Equal("LevelList", Host.ActiveSceneName);
+        Assert.Equal(1, PlayerPrefs.GetInt("Chapter3", 0));
+    }
+
     // 400 coins a missing star, at most 1500; no offer once the stars are there.
     [Theory]
     [InlineData(44, "1", "400")]

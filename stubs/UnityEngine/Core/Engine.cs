@@ -363,12 +363,20 @@ namespace UnityEngine
             inFrame = false;
         }
 
+        // The project's script execution order: lower [DefaultExecutionOrder] first, the rest in creation order.
+        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
+
+        static int Order(MonoBehaviour mb)
+        {
+            var t = mb.GetType();
+            if (!orders.TryGetValue(t, out int o)) orders[t] = o = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+            return o;
+        }
+
         static void Message(string name)
         {
-            int n = behaviours.Count;
-            for (int i = 0; i < n; i++)
+            foreach (var mb in behaviours.OrderBy(Order).ToList())
             {
-                var mb = behaviours[i];
                 if (mb.started && mb.enabledState && !mb.destroyed) Call(mb, name);
             }
         }

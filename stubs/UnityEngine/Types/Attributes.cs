@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (Unity engine API), written for this port: inspector and component attributes
-// (markers; the layouts' serialized-field filling reads SerializeField, RequireComponent is read for RectTransform).
+// (markers; the layouts' serialized-field filling reads SerializeField, RequireComponent is read for RectTransform,
+// the frame loop reads DefaultExecutionOrder).
 using System;
 
 namespace UnityEngine
@@ -18,5 +19,12 @@ namespace UnityEngine
     {
         public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DefaultExecutionOrder : Attribute
+    {
+        public int order { get; }
+        public DefaultExecutionOrder(int order) { this.order = order; }
     }
 }
