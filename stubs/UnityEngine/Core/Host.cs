@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -55,7 +56,7 @@ namespace UnityEngine
         // Presses the Button on the named active object. Null on success, else what went wrong.
         public static string Click(string objectName)
         {
-            var go = GameObject.Find(objectName);
+            var go = Find(objectName);
             if (go == null) return "no active object '" + objectName + "'";
             var button = go.components.FirstOrDefault(c => Engine.IsA(c, "UnityEngine.UI.Button"));
             if (button == null) return "'" + objectName + "' has no Button";
@@ -72,7 +73,7 @@ namespace UnityEngine
         // GameObject.Find + SendMessage (arg null: no argument).
         public static string Send(string objectName, string method, string arg)
         {
-            var go = GameObject.Find(objectName);
+            var go = Find(objectName);
             if (go == null) return "no active object '" + objectName + "'";
             return go.Send(method, arg, arg != null, SendMessageOptions.DontRequireReceiver) ? null : "no method " + method + " on '" + objectName + "'";
         }
@@ -109,14 +110,41 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !mb.destroyed) Engine.CallWithArg(mb, message, arg, true);
         }
 
-        // The active scene's active objects, one a line, indented by depth: name [components] "Text" sprite=...;
+        static readonly Regex Indexed = new Regex(@"^(.*)\[(\d+)\]$");
+
+        // GameObject.Find, where a part of the path may say which of its same-named active siblings it is: name[2].
+        static GameObject Find(string path)
+        {
+            if (!path.EndsWith("]") && !path.Contains("]/")) return GameObject.Find(path);
+            IEnumerable<GameObject> found = null;
+            foreach (var part in path.Trim('/').Split('/'))
+            {
+                var m = Indexed.Match(part);
+                string name = m.Success ? m.Groups[1].Value : part;
+                var named = (found == null ? Engine.objects : found.SelectMany(g => g.tr.children.Select(t => t.go)))
+                    .Where(g => g.activeInHierarchy && g.nameField == name).ToList();
+                found = m.Success ? named.Where(g => Place(g) == int.Parse(m.Groups[2].Value)).ToList() : named;
+            }
+            return found.FirstOrDefault();
+        }
+
+        // Which of its same-named active siblings an object is (from 1), 0 when it has none.
+        static int Place(GameObject g)
+        {
+            var siblings = (g.tr.parentT == null ? Engine.objects.Where(o => o.tr.parentT == null) : g.tr.parentT.children.Select(t => t.go))
+                .Where(o => o.activeInHierarchy && o.nameField == g.nameField).ToList();
+            return siblings.Count > 1 ? siblings.IndexOf(g) + 1 : 0;
+        }
+
+        // The active scene's active objects, one a line, indented by depth: name[place among same-named siblings]
+        // [components] "Text" sprite=... scale=... rotation=... (the last two when not the identity);
         // DontDestroyOnLoad objects after a marker line.
         public static string Tree(string objectName = null)
         {
             var sb = new StringBuilder();
             if (objectName != null)
             {
-                var go = GameObject.Find(objectName);
+                var go = Find(objectName);
                 if (go == null) return "no active object '" + objectName + "'";
                 Dump(go, 0, sb);
                 return sb.ToString().TrimEnd('\n');
@@ -135,7 +163,8 @@ namespace UnityEngine
         static void Dump(GameObject go, int depth, StringBuilder sb)
         {
             if (!go.activeSelf) return;
-            sb.Append(new string(' ', depth * 2)).Append(go.nameField);
+            int place = Place(go);
+            sb.Append(new string(' ', depth * 2)).Append(go.nameField).Append(place > 0 ? "[" + place + "]" : "");
             var comps = go.components.Where(c => !(c is Transform)).ToList();
             if (comps.Count > 0) sb.Append(" [").Append(string.Join(", ", comps.Select(c => TypeName(c.GetType())))).Append(']');
             foreach (var c in comps)
@@ -147,6 +176,8 @@ namespace UnityEngine
                     sb.Append(" sprite=").Append(sprite == null ? "none" : sprite.name);
                 }
             }
+            if (go.tr.localScale != Vector3.one) sb.Append(" scale=").Append(go.tr.localScale.x.ToString("0.00"));
+            if (go.tr.localRotation != Quaternion.identity) sb.Append(" rotation=").Append(go.tr.localEulerAngles.z.ToString("0"));
             sb.Append('\n');
             foreach (var t in go.tr.children.ToArray()) Dump(t.go, depth + 1, sb);
         }
