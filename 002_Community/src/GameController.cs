@@ -5,7 +5,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The controller of a normal level: its HUD (level, ink left, pause and hint buttons), the ink the
 /// lines use, the hint, and the end of the level (game_over from the ball or a portal): the result
-/// goes into GameRecord and the win page (WinPageDialog) is opened.
+/// goes into GameRecord and the win page (WinPageDialog) is opened, or the continue page before it.
+/// The phone records the play for the win page's share part; a level not passed yet shows its guide.
 /// </summary>
 public class GameController : BasePageController
 {
@@ -32,6 +33,9 @@ public class GameController : BasePageController
     private bool isHintShown;
     private float navBarHeight = -1;
     private Dialog inkLimitDialog;
+    private bool isRecording;
+    private GameObject guide;
+    private GameObject hintHand;
 
     protected override void Awake()
     {
@@ -44,6 +48,9 @@ public class GameController : BasePageController
         Reg.OnHintCost.AddListener(OnHintCost);
         Reg.OnDrawWhenNoMoreInk.AddListener(OnNoMoreInk);
         Reg.OnBallSpriteChanged.AddListener(OnUpdateBall);
+        Reg.EventDispatcher.AddEventListener<AppEvent>("start_record", OnStartRecord);
+        Reg.OnLevelStartPainting.AddListener(OnLevelStartPainting);
+        Reg.OnStickGuideStop.AddListener(OnStickGuideStop);
     }
 
     void OnDestroy()
@@ -55,6 +62,9 @@ public class GameController : BasePageController
         Reg.OnHintCost.RemoveListener(OnHintCost);
         Reg.OnDrawWhenNoMoreInk.RemoveListener(OnNoMoreInk);
         Reg.OnBallSpriteChanged.RemoveListener(OnUpdateBall);
+        Reg.EventDispatcher.RemoveEventListener<AppEvent>("start_record", OnStartRecord);
+        Reg.OnLevelStartPainting.RemoveListener(OnLevelStartPainting);
+        Reg.OnStickGuideStop.RemoveListener(OnStickGuideStop);
         if (Instance == this)
         {
             Instance = null;
@@ -84,6 +94,19 @@ public class GameController : BasePageController
         pauseButton.onClick.AddListener(OnPauseClicked);
         hintButton.onClick.AddListener(OnHintClicked);
         hintButton.gameObject.SetActive(UserStrategy.ShouldShowLevelHintBtn());
+
+        // a level not passed yet shows its guide and the spotlight on its target; the hand points at the hint
+        var guidePrefab = LevelGuideManager.Instance.GetLevelPrefab(currentLevel);
+        if (guidePrefab != null)
+        {
+            guide = Instantiate(guidePrefab, level.transform);
+            LevelSceneMaskAnim.SetupMask(level.transform, level, navBar.parent.gameObject);
+        }
+        if (hintButton.gameObject.activeSelf && UserStrategy.ShouldShowHintHand(currentLevel))
+        {
+            hintHand = Instantiate(Resources.Load<GameObject>("Prefabs/Guides/HintGuideHand"), hintButton.transform);
+            UserStrategy.SetHintHandShown();
+        }
 
         UserStrategy.RecordRetryTimes();
         UserBehaviour.Instance.RecordLevelStarTime();
@@ -192,6 +215,35 @@ public class GameController : BasePageController
         }
     }
 
+    #region ----- recording and guides -----
+    // the phone records the play from its first line to the level's end
+    private void OnStartRecord(AppEvent evt)
+    {
+        if (!isRecording)
+        {
+            isRecording = true;
+            PlatformUtils.StartRecordVideo(Utils.ImageUtil.GetVideoFilePath(), currentLevel);
+        }
+    }
+
+    // drawing ends the hint hand; the first line that drops ends the level's guide
+    private void OnLevelStartPainting()
+    {
+        if (hintHand != null)
+        {
+            Destroy(hintHand);
+        }
+    }
+
+    private void OnStickGuideStop()
+    {
+        if (guide != null)
+        {
+            Destroy(guide);
+        }
+    }
+    #endregion
+
     #region ----- hint -----
     // The hint costs GameRecord.HINT_COST coins: HintRemindDialog asks first unless the player
     // chose not to be asked again; without the coins the shop opens.
@@ -282,9 +334,11 @@ public class GameController : BasePageController
         Reg.isWin = win;
         PhysicsLinePainter.Instance.enabled = false;
         Ball.Instance.MyRigidBody.Sleep();
+        Reg.videoRecordStatus = isRecording && PlatformUtils.StopRecordVideo();
 
         int highStar = GameRecord.StarInfo.GetLevelStar(currentLevel);
         int stars = 0;
+        bool showContinuePage = false;
         if (win)
         {
             stars = levelInfo != null ? levelInfo.GetStarCount(inkUsed) : 3;
@@ -295,10 +349,17 @@ public class GameController : BasePageController
             if (stars < 3)
             {
                 UserStrategy.RecordPlayNone3StarTimes();
+                // the continue page comes instead of the win page when its rule says so; it counts anew from then
+                showContinuePage = UserStrategy.IsShowContinuePage();
+                if (showContinuePage)
+                {
+                    GameRecord.continueRetryCount = 0;
+                }
             }
         }
         else
         {
+            Reg.EventDispatcher.DispatchEvent(new AppEvent("show_star_fail"));
             UserBehaviour.Instance.RecordFailLevel(currentLevel, inkUsed);
             UserStrategy.RecordCurLevelFailureTimes(false);
         }
@@ -310,7 +371,19 @@ public class GameController : BasePageController
             // the win page rates and credits the coins of the result (first pass 10/15/24 for 1/2/3 stars)
             var context = new WinPageDialogContext(win, inkUsed, highStar, stars, Reg.videoRecordStatus, false,
                 !UserStrategy.ShouldShowSuperBundleEntryInWinpage(), GiftType.None, null);
-            DialogUtil.ShowDialogWithContext("WinPageDialog", context);
+            int style = ConfigController.GetContinuePageStyle();
+            if (showContinuePage && style == 2)
+            {
+                DialogUtil.ShowDialogWithContext("MoreSolutionDialog2", new MoreSolutionDialog2Context(currentLevel, stars, context));
+            }
+            else if (showContinuePage)
+            {
+                DialogUtil.ShowDialogWithContext("NewMoreSolutionDialog", new NewMoreSolutionDialogContext(currentLevel, stars, style, context));
+            }
+            else
+            {
+                DialogUtil.ShowDialogWithContext("WinPageDialog", context);
+            }
         }, this);
     }
     #endregion

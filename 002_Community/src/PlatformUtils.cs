@@ -228,6 +228,24 @@ public static class PlatformUtils
         }
     }
 
+    // The phone's screen recorder (stand-in AndroidSdk.ScreenRecorder) records a play into the file the game
+    // names; stopping answers whether the recording was written.
+    public static void StartRecordVideo(string path, int level)
+    {
+        using (var recorder = new AndroidJavaClass("com.screenrecord.ScreenRecorder"))
+        {
+            recorder.CallStatic("startRecord", path, GameRecord.GetRealLevelId(level));
+        }
+    }
+
+    public static bool StopRecordVideo()
+    {
+        using (var recorder = new AndroidJavaClass("com.screenrecord.ScreenRecorder"))
+        {
+            return recorder.CallStatic<bool>("stopRecord");
+        }
+    }
+
     // The store's rating prompt is the native side's: here it is logged.
     public static void RecordGameWinForRating() { Record("game_win_for_rating"); }
     public static void ShowRatingIfNecessary() { Record("show_rating"); }

@@ -3,7 +3,8 @@
 // community_plays.json in the data folder and answers a level's top list from them, in the server's JSON
 // ({"level":L,"list":[{"answerId","userNick","userProfile","resourceUrl","like","star"}...]}); nothing is
 // canned, so a level nobody uploaded a win for has an empty list. Nobody else likes plays here, so likes
-// stay 0; views are counted. An upload is answered one frame later, as from a network.
+// stay 0; views are counted. An upload is answered one frame later, as from a network. An uploaded recording
+// (a file, as the screen recorder stand-in writes) is copied to community_plays/<answerId>.mp4 in the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,6 +61,13 @@ namespace Leaderboard
                 level = level, isWin = isWin, userNick = userNick, userProfile = userProfile ?? "",
                 resourceUrl = videoUrl ?? "", star = star, usedInk = usedInk,
             };
+            if (File.Exists(play.resourceUrl))
+            {
+                string kept = Path.Combine(Application.persistentDataPath, "community_plays", play.answerId + ".mp4");
+                Directory.CreateDirectory(Path.GetDirectoryName(kept));
+                File.Copy(play.resourceUrl, kept, true);
+                play.resourceUrl = kept;
+            }
             plays.Add(play);
             Store(plays);
             Debug.Log("[community server] play " + play.answerId + " of level " + level + " stored");

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Video (Unity engine API), written for this port. VideoPlayer decodes nothing:
 // Prepare completes on the next frame, then playing advances `time` with the frames up to a clip
-// length of 10 s, where loopPointReached fires. It is a MonoBehaviour here (a Behaviour in Unity) so
+// length of 10 s (or the "length <seconds>" line of a file at `url`, as the screen recorder stand-in writes
+// one), where loopPointReached fires. It is a MonoBehaviour here (a Behaviour in Unity) so
 // the engine's frame loop drives it through Update. Time runs unscaled, as Unity's default DSP clock.
 namespace UnityEngine.Video
 {
@@ -14,7 +15,7 @@ namespace UnityEngine.Video
         public string url;
         public RenderTexture targetTexture;
 
-        const double ClipLength = 10.0;
+        double ClipLength = 10.0;
         bool preparing, prepared, playing, paused;
         int prepareFrame;
         double position;
@@ -36,6 +37,8 @@ namespace UnityEngine.Video
                 return;
             preparing = true;
             prepareFrame = Time.frameCount;
+            string line = System.IO.File.Exists(url ?? "") ? System.Linq.Enumerable.FirstOrDefault(System.IO.File.ReadAllLines(url), l => l.StartsWith("length ")) : null;
+            ClipLength = line != null ? double.Parse(line.Substring(7), System.Globalization.CultureInfo.InvariantCulture) : 10.0;
         }
 
         // playing an unprepared player prepares it first
