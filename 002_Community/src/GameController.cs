@@ -371,6 +371,7 @@ public class GameController : BasePageController
             // the win page rates and credits the coins of the result (first pass 10/15/24 for 1/2/3 stars)
             var context = new WinPageDialogContext(win, inkUsed, highStar, stars, Reg.videoRecordStatus, false,
                 !UserStrategy.ShouldShowSuperBundleEntryInWinpage(), GiftType.None, null);
+            // styles 0 and 1 are NewMoreSolutionDialog's own (it tells them apart), style 2 the older MoreSolutionDialog2
             int style = ConfigController.GetContinuePageStyle();
             if (showContinuePage && style == 2)
             {
