@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameHost;
 
 public class ChallengeTests
 {
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
-    }
 
     // The challenge list as the challenge notification opens it; best: the endless challenge's best score.
     private static void OpenList(int best = 0)

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,7 +13,7 @@ using Xunit;
 /// </summary>
 public static class GameHost
 {
-    public static string Resources
+    private static string Resources
     {
         get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
     }
@@ -46,5 +48,26 @@ public static class GameHost
         // The platform bridge starts with the app (Splash does it first).
         Evledex4Unity.Instance.CloseBanner();
         return dataFolder;
+    }
+
+    // What a Text on the screen shows.
+    public static string Text(string name)
+    {
+        return GameObject.Find(name).GetComponent<Text>().text;
+    }
+
+    public static bool Shown(string name)
+    {
+        return GameObject.Find(name) != null;
+    }
+
+    // What the game logs while it runs the action.
+    public static List<string> Logged(Action action)
+    {
+        var logs = new List<string>();
+        var log = Host.Log;
+        Host.Log = logs.Add;
+        try { action(); } finally { Host.Log = log; }
+        return logs;
     }
 }

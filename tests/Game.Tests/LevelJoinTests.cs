@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 // What the level screen (GameController) joins: the play's recording, the continue page, the lost star, the guides.
 public class LevelJoinTests
@@ -26,11 +27,6 @@ public class LevelJoinTests
         Host.RunFrames(2);
         Host.Touch(TouchPhase.Ended, 800, y);
         Host.RunFrames(5);
-    }
-
-    private static bool Shown(string name)
-    {
-        return GameObject.Find(name) != null;
     }
 
     [Fact]

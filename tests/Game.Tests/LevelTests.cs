@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static GameHost;
 
 public class LevelTests : IDisposable
 {
@@ -53,11 +54,6 @@ public class LevelTests : IDisposable
         }
         Host.Touch(TouchPhase.Ended, x1, y);
         Host.RunFrames(5);
-    }
-
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
     }
 
     private static int Segments()

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameHost;
 
 public class ListTests : IDisposable
 {
@@ -34,11 +35,6 @@ public class ListTests : IDisposable
         BootLevelList(5, chapter1Stars);
         Host.PressKey(KeyCode.Escape);
         Host.RunFrames(60);
-    }
-
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
     }
 
     private static bool Locked(string cell)

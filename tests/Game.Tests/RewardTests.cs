@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Utils;
 using Xunit;
+using static GameHost;
 
 public class RewardTests : System.IDisposable
 {
@@ -39,25 +40,6 @@ public class RewardTests : System.IDisposable
         CPlayerPrefs.SetStageGuideShow(true);
         GameRecord.CostCoins(GameRecord.CoinsVolume);
         Host.RunFrames(10);
-    }
-
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
-    }
-
-    private static bool Shown(string name)
-    {
-        return GameObject.Find(name) != null;
-    }
-
-    private static List<string> Logged(System.Action action)
-    {
-        var logs = new List<string>();
-        var log = Host.Log;
-        Host.Log = logs.Add;
-        try { action(); } finally { Host.Log = log; }
-        return logs;
     }
 
     // The lucky-spin slot the wheel stopped on (its pointers show), by what it shows.

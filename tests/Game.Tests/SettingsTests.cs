@@ -3,27 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameHost;
 
 public class SettingsTests
 {
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
-    }
-
     private static string Sprite(string name)
     {
         return GameObject.Find(name).GetComponent<Image>().sprite.name;
-    }
-
-    // What the game logs while it runs the action.
-    private static List<string> Logged(Action action)
-    {
-        var logs = new List<string>();
-        var log = Host.Log;
-        Host.Log = logs.Add;
-        try { action(); } finally { Host.Log = log; }
-        return logs;
     }
 
     private static string BootSettings(string data = null)

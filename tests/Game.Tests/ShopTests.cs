@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Utils;
 using Xunit;
+using static GameHost;
 
 public class ShopTests : IDisposable
 {
@@ -40,15 +41,6 @@ public class ShopTests : IDisposable
     {
         GameRecord.CostCoins(GameRecord.CoinsVolume);
         GameRecord.AddCoins(coins);
-    }
-
-    private static List<string> Logged(Action action)
-    {
-        var logs = new List<string>();
-        var log = Host.Log;
-        Host.Log = logs.Add;
-        try { action(); } finally { Host.Log = log; }
-        return logs;
     }
 
     // Runs the action with the billing stand-in answering paid.

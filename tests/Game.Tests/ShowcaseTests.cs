@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameHost;
 
 public class ShowcaseTests
 {
@@ -23,11 +24,6 @@ public class ShowcaseTests
         }
         Host.RunFrames(10);
         return data;
-    }
-
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameHost;
 
 public class WinPageTests : System.IDisposable
 {
@@ -34,16 +35,6 @@ public class WinPageTests : System.IDisposable
         GameRecord.CurrentLevel = level;
         GameRecord.MaxPassedLevel = level;
         return data;
-    }
-
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
-    }
-
-    private static bool Shown(string name)
-    {
-        return GameObject.Find(name) != null;
     }
 
     [Fact]
