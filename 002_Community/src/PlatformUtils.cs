@@ -44,13 +44,19 @@ public static class PlatformUtils
         return int.TryParse(ReadNotifyExtra("display_level"), out level) ? level : 0;
     }
 
-    // The remote config and switches this device was sent (the phone side's stand-in RemoteConfig).
+    // A static call to a class of the phone's side (their stand-ins are in stubs/Android).
+    private static T CallPhone<T>(string javaClass, string method, params object[] args)
+    {
+        using (var phone = new AndroidJavaClass(javaClass))
+        {
+            return phone.CallStatic<T>(method, args);
+        }
+    }
+
+    // The remote config and switches this device was sent.
     private static T RemoteConfig<T>(string method, params object[] args)
     {
-        using (var config = new AndroidJavaClass("com.unity3d.player.RemoteConfig"))
-        {
-            return config.CallStatic<T>(method, args);
-        }
+        return CallPhone<T>("com.unity3d.player.RemoteConfig", method, args);
     }
 
     public static string getConfigString()
@@ -232,18 +238,12 @@ public static class PlatformUtils
     // names; stopping answers whether the recording was written.
     public static void StartRecordVideo(string path, int level)
     {
-        using (var recorder = new AndroidJavaClass("com.screenrecord.ScreenRecorder"))
-        {
-            recorder.CallStatic("startRecord", path, GameRecord.GetRealLevelId(level));
-        }
+        CallPhone<object>("com.screenrecord.ScreenRecorder", "startRecord", path, GameRecord.GetRealLevelId(level));
     }
 
     public static bool StopRecordVideo()
     {
-        using (var recorder = new AndroidJavaClass("com.screenrecord.ScreenRecorder"))
-        {
-            return recorder.CallStatic<bool>("stopRecord");
-        }
+        return CallPhone<bool>("com.screenrecord.ScreenRecorder", "stopRecord");
     }
 
     // The store's rating prompt is the native side's: here it is logged.

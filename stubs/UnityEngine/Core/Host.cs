@@ -115,7 +115,7 @@ namespace UnityEngine
         // GameObject.Find, where a part of the path may say which of its same-named active siblings it is: name[2].
         static GameObject Find(string path)
         {
-            if (!path.EndsWith("]") && !path.Contains("]/")) return GameObject.Find(path);
+            if (!path.Contains("]")) return GameObject.Find(path);
             IEnumerable<GameObject> found = null;
             foreach (var part in path.Trim('/').Split('/'))
             {

@@ -3,6 +3,10 @@
 // length of 10 s (or the "length <seconds>" line of a file at `url`, as the screen recorder stand-in writes
 // one), where loopPointReached fires. It is a MonoBehaviour here (a Behaviour in Unity) so
 // the engine's frame loop drives it through Update. Time runs unscaled, as Unity's default DSP clock.
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
 namespace UnityEngine.Video
 {
     public class VideoPlayer : MonoBehaviour
@@ -15,7 +19,7 @@ namespace UnityEngine.Video
         public string url;
         public RenderTexture targetTexture;
 
-        double ClipLength = 10.0;
+        double clipLength = 10.0;
         bool preparing, prepared, playing, paused;
         int prepareFrame;
         double position;
@@ -23,12 +27,12 @@ namespace UnityEngine.Video
         public bool isPrepared => prepared;
         public bool isPlaying => playing && !paused;
         public float frameRate => 30f;
-        public ulong frameCount => (ulong)(ClipLength * frameRate);
+        public ulong frameCount => (ulong)(clipLength * frameRate);
 
         public double time
         {
             get => position;
-            set => position = System.Math.Clamp(value, 0, ClipLength);
+            set => position = System.Math.Clamp(value, 0, clipLength);
         }
 
         public void Prepare()
@@ -37,8 +41,8 @@ namespace UnityEngine.Video
                 return;
             preparing = true;
             prepareFrame = Time.frameCount;
-            string line = System.IO.File.Exists(url ?? "") ? System.Linq.Enumerable.FirstOrDefault(System.IO.File.ReadAllLines(url), l => l.StartsWith("length ")) : null;
-            ClipLength = line != null ? double.Parse(line.Substring(7), System.Globalization.CultureInfo.InvariantCulture) : 10.0;
+            string length = File.Exists(url ?? "") ? File.ReadAllLines(url).FirstOrDefault(l => l.StartsWith("length ")) : null;
+            clipLength = length != null ? double.Parse(length.Substring("length ".Length), CultureInfo.InvariantCulture) : 10.0;
         }
 
         // playing an unprepared player prepares it first
@@ -60,9 +64,9 @@ namespace UnityEngine.Video
             if (prepared && playing && !paused)
             {
                 position += Time.unscaledDeltaTime;
-                if (position >= ClipLength)
+                if (position >= clipLength)
                 {
-                    position = ClipLength;
+                    position = clipLength;
                     playing = false;
                     loopPointReached?.Invoke(this);
                 }
