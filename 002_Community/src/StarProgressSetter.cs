@@ -14,7 +14,7 @@ public class StarProgressSetter : MonoBehaviour
     public void UpdateProgressInfo(bool isStar, int current, int max)
     {
         GetComponent<Image>().fillAmount = max > 0 ? (float)current / max : 0;
-        GetComponentInChildren<Text>().text = current + "/" + max;
+        GetComponentInChildren<Text>(true).text = current + "/" + max;
         starIcon.SetActive(isStar);
     }
 }

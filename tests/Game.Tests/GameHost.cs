@@ -33,6 +33,8 @@ public static class GameHost
         if (notify != null)
         {
             extras["notify_type"] = notify;
+            // A video-like notification carries its level, as the start gives it.
+            extras["display_level"] = notify.Substring(notify.IndexOf(':') + 1);
         }
         // Reg's flags start as in a new process.
         foreach (var field in typeof(Reg).GetFields(BindingFlags.Public | BindingFlags.Static))

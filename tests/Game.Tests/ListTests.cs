@@ -161,6 +161,18 @@ public class ListTests : IDisposable
         Assert.NotNull(GameObject.Find("LevelElement26"));
     }
 
+    // The tutorial chapter hides its progress bars, yet still sets them before its cells are bound.
+    [Fact]
+    public void TheTutorialChaptersListBindsItsCells()
+    {
+        GameHost.Boot(notify: "video_like:3");
+        Host.RunFrames(60);
+        Assert.Equal("Tutorial", Text("titleText"));
+        Assert.Null(Host.Click("LevelElement1"));
+        Host.RunFrames(60);
+        Assert.Equal("Level1", Host.ActiveSceneName);
+    }
+
     [Fact]
     public void AnOpenChaptersFirstLevelIsOpenAheadButALockedOnesIsNot()
     {
