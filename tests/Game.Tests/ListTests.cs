@@ -161,6 +161,33 @@ public class ListTests : IDisposable
         Assert.NotNull(GameObject.Find("LevelElement26"));
     }
 
+    // The list scrolls to the player's chapter, but is kept within its range: all four chapters fill less than the screen.
+    [Fact]
+    public void TheChapterListShowsEveryChapterFromTheThirdChapterOn()
+    {
+        BootLevelList(50);
+        Host.PressKey(KeyCode.Escape);
+        Host.RunFrames(60);
+        Assert.Equal("Chapter 1", Text("ChapterElement2/nameText"));
+        Assert.Equal("Chapter 3", Text("ChapterElement4/nameText"));
+    }
+
+    [Fact]
+    public void ADragDownTheLevelListBringsTheChaptersFirstLevels()
+    {
+        BootLevelList(64);
+        Assert.True(Shown("LevelElement65"));
+        Assert.False(Shown("LevelElement46"));
+        for (int i = 0; i < 3; i++)
+        {
+            Host.Touch(TouchPhase.Began, 540, 1900);
+            Host.Touch(TouchPhase.Moved, 540, 0);
+            Host.Touch(TouchPhase.Ended, 540, 0);
+        }
+        Assert.True(Shown("LevelElement46"));
+        Assert.False(Shown("LevelElement65"));
+    }
+
     // The tutorial chapter hides its progress bars, yet still sets them before its cells are bound.
     [Fact]
     public void TheTutorialChaptersListBindsItsCells()

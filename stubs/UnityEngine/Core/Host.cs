@@ -137,7 +137,8 @@ namespace UnityEngine
         }
 
         // The active scene's active objects, one a line, indented by depth: name[place among same-named siblings]
-        // [components] "Text" sprite=... scale=... rotation=... (the last two when not the identity);
+        // [components] "Text" sprite=... at=x,y scale=... rotation=... (a UI object's anchored position when not 0,0, then
+        // scale and rotation when not the identity);
         // DontDestroyOnLoad objects after a marker line.
         public static string Tree(string objectName = null)
         {
@@ -176,6 +177,8 @@ namespace UnityEngine
                     sb.Append(" sprite=").Append(sprite == null ? "none" : sprite.name);
                 }
             }
+            if (go.tr is RectTransform rt && rt.anchoredPosition != Vector2.zero)
+                sb.Append(" at=").Append(rt.anchoredPosition.x.ToString("0")).Append(',').Append(rt.anchoredPosition.y.ToString("0"));
             if (go.tr.localScale != Vector3.one) sb.Append(" scale=").Append(go.tr.localScale.x.ToString("0.00"));
             if (go.tr.localRotation != Quaternion.identity) sb.Append(" rotation=").Append(go.tr.localEulerAngles.z.ToString("0"));
             sb.Append('\n');

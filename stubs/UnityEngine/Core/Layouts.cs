@@ -132,6 +132,7 @@ namespace UnityEngine
             var made = new Dictionary<string, GameObject>();
             var roots = new List<GameObject>();
             var comps = new List<Component>();
+            var assignments = new List<KeyValuePair<GameObject, string>>();
             foreach (var l in ls)
             {
                 GameObject go = null;
@@ -159,6 +160,11 @@ namespace UnityEngine
                         go.tag = cn.Substring(4);
                         continue;
                     }
+                    if (cn.Contains("="))
+                    {
+                        assignments.Add(new KeyValuePair<GameObject, string>(go, cn));
+                        continue;
+                    }
                     var t = FindType(cn);
                     if (t == null)
                     {
@@ -172,9 +178,42 @@ namespace UnityEngine
             // Fields link to what the same scene or prefab holds, as its references in Unity would.
             var outer = built;
             built = roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(x => x.gameObject).ToList();
-            try { foreach (var c in comps) FillFields(c, c.go, 0); }
+            try
+            {
+                foreach (var a in assignments) Assign(a.Key, a.Value);
+                foreach (var c in comps) FillFields(c, c.go, 0);
+            }
             finally { built = outer; }
             return roots;
+        }
+
+        // "field=value" on an object's line, what the inspector gives a field of one of its components: the object of
+        // the scene or prefab of that name, the numbers of a Vector2, or for an event the method of that name (on an
+        // object of the scene or prefab) that it calls
+        static void Assign(GameObject go, string assignment)
+        {
+            int eq = assignment.IndexOf('=');
+            string field = assignment.Substring(0, eq).Trim(), value = assignment.Substring(eq + 1).Trim();
+            foreach (var c in go.components)
+            {
+                var f = Object.AllFields(c.GetType()).FirstOrDefault(x => x.Name == field);
+                if (f == null) continue;
+                if (f.GetValue(c) is Events.UnityEventBase e)
+                {
+                    var args = e.GetType().GetMethod("Invoke").GetParameters().Select(p => p.ParameterType).ToArray();
+                    var target = built.SelectMany(g => g.components).FirstOrDefault(x => x.GetType().GetMethod(value, args) != null);
+                    if (target == null) break;
+                    e.persistent.Add(new KeyValuePair<Object, MethodInfo>(target, target.GetType().GetMethod(value, args)));
+                }
+                else if (f.FieldType == typeof(Vector2))
+                {
+                    var n = value.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    f.SetValue(c, new Vector2(n[0], n[1]));
+                }
+                else f.SetValue(c, Existing(f.FieldType, value));
+                return;
+            }
+            Debug.LogError("layouts.txt: " + assignment + " on " + go.name + " not understood");
         }
 
         static GameObject NewChild(GameObject parent, string name)

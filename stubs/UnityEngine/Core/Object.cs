@@ -235,7 +235,13 @@ namespace UnityEngine
             }
             if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(Dictionary<,>) || t.GetGenericTypeDefinition() == typeof(HashSet<>)))
                 return Activator.CreateInstance(t, v);
-            if (Engine.IsEvent(t)) return Activator.CreateInstance(t);  // listeners added at run time are not copied
+            if (v is Events.UnityEventBase ev)  // listeners added at run time are not copied, persistent calls are
+            {
+                var copy = (Events.UnityEventBase)Activator.CreateInstance(t);
+                foreach (var call in ev.persistent)
+                    copy.persistent.Add(new KeyValuePair<Object, MethodInfo>((Object)MapValue(call.Key, map, depth), call.Value));
+                return copy;
+            }
             if (depth < 3 && t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true)
             {
                 var copy = memberwise.Invoke(v, null);

@@ -120,21 +120,46 @@ namespace UnityEngine.UI
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 lastPosition;
 
-        // as Unity, a moved content (also by code setting its anchoredPosition) fires onValueChanged
+        // a drag on the list (which fills the screen) moves its content by the drag's distance
+        void Update()
+        {
+            if (vertical && content != null && Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Moved)
+                content.anchoredPosition += new Vector2(0, Input.GetTouch(0).deltaPosition.y);
+        }
+
+        // as Unity at the frame's end: a grid sizes its content (rows of cell height and spacing, below the top
+        // padding), the content is kept within the scroll range, and a moved content (also by code setting its
+        // anchoredPosition) fires onValueChanged
         void LateUpdate()
         {
-            if (content == null || content.anchoredPosition == lastPosition)
+            if (content == null)
+                return;
+            var grid = content.GetComponent<GridLayoutGroup>();
+            if (grid != null)
+            {
+                int cells = 0;
+                foreach (Transform child in content)
+                    if (child.gameObject.activeSelf) cells++;
+                int rows = (cells + grid.constraintCount - 1) / grid.constraintCount;
+                content.sizeDelta = new Vector2(content.sizeDelta.x, grid.padding.top + rows * (grid.cellSize.y + grid.spacing.y));
+            }
+            float range = Mathf.Max(0, content.rect.height - View().rect.height);
+            content.anchoredPosition = new Vector2(content.anchoredPosition.x, Mathf.Clamp(content.anchoredPosition.y, 0, range));
+            if (content.anchoredPosition == lastPosition)
                 return;
             lastPosition = content.anchoredPosition;
             onValueChanged.Invoke(NormalizedPosition());
         }
 
+        RectTransform View()
+        {
+            return viewport != null ? viewport : transform as RectTransform;
+        }
+
         // content anchored at the top-left: y 1 = top, 0 = bottom; x 0 = left
         Vector2 NormalizedPosition()
         {
-            RectTransform view = viewport != null ? viewport : transform as RectTransform;
-            if (view == null)
-                return Vector2.zero;
+            RectTransform view = View();
             float w = content.rect.width - view.rect.width, h = content.rect.height - view.rect.height;
             return new Vector2(w > 0 ? -content.anchoredPosition.x / w : 0f, h > 0 ? 1f - content.anchoredPosition.y / h : 0f);
         }
