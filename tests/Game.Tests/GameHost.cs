@@ -52,6 +52,16 @@ public static class GameHost
         return dataFolder;
     }
 
+    // The home page of a returning player (no first play, welcome-back gift or stage guide), before its first frame.
+    public static string BootReturningHome(string dataFolder = null)
+    {
+        dataFolder = Boot("HomeNew", dataFolder);
+        CPlayerPrefs.SetFirstTimePlay(false);
+        CPlayerPrefs.SetBool("welcome_back_first_time", false);
+        CPlayerPrefs.SetStageGuideShow(true);
+        return dataFolder;
+    }
+
     // What a Text on the screen shows.
     public static string Text(string name)
     {

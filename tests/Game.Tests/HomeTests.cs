@@ -8,10 +8,7 @@ public class HomeTests
     // The home page of a returning player who has passed the given display level.
     private static void BootHome(int passedDisplayLevel)
     {
-        GameHost.Boot("HomeNew");
-        CPlayerPrefs.SetFirstTimePlay(false);
-        CPlayerPrefs.SetBool("welcome_back_first_time", false);
-        CPlayerPrefs.SetStageGuideShow(true);
+        GameHost.BootReturningHome();
         GameRecord.MaxPassedLevel = GameRecord.TutorialLevelCount + passedDisplayLevel;
         GameRecord.CurrentLevel = GameRecord.MaxPassedLevel + 1;
         GameRecord.AddHearts(-GameRecord.HeartCount);
@@ -92,10 +89,7 @@ public class HomeTests
     [Fact]
     public void AfterTimeAwayTheWelcomeBackDialogGivesTheOfflineHearts()
     {
-        GameHost.Boot("HomeNew");
-        CPlayerPrefs.SetFirstTimePlay(false);
-        CPlayerPrefs.SetBool("welcome_back_first_time", false);
-        CPlayerPrefs.SetStageGuideShow(true);
+        GameHost.BootReturningHome();
         PlayerPrefs.SetInt("last_quit_time", TimeUtil.GetCurentUnixTimeStamp() - 1200);
         GameRecord.AddHearts(-GameRecord.HeartCount);
         Host.RunFrames(60 * 3);

@@ -76,10 +76,7 @@ public class LevelTests : IDisposable
     [Fact]
     public void PlayOnTheHomePageEntersTheLevelWithAFullInkBottle()
     {
-        GameHost.Boot("HomeNew");
-        CPlayerPrefs.SetFirstTimePlay(false);
-        CPlayerPrefs.SetStageGuideShow(true);
-        CPlayerPrefs.SetBool("welcome_back_first_time", false);
+        GameHost.BootReturningHome();
         GameRecord.MaxPassedLevel = 5;
         GameRecord.CurrentLevel = 6;
         Host.RunFrames(5);

@@ -34,10 +34,7 @@ public class RewardTests : System.IDisposable
     // The home page of a returning player, as HomeTests has it.
     private static void BootHome()
     {
-        GameHost.Boot("HomeNew");
-        CPlayerPrefs.SetFirstTimePlay(false);
-        CPlayerPrefs.SetBool("welcome_back_first_time", false);
-        CPlayerPrefs.SetStageGuideShow(true);
+        GameHost.BootReturningHome();
         GameRecord.CostCoins(GameRecord.CoinsVolume);
         Host.RunFrames(10);
     }

@@ -27,10 +27,7 @@ public class ShopTests : IDisposable
     private static string BootHome(string data = null)
     {
         ForgetManagers();
-        data = GameHost.Boot("HomeNew", data);
-        CPlayerPrefs.SetFirstTimePlay(false);
-        CPlayerPrefs.SetBool("welcome_back_first_time", false);
-        CPlayerPrefs.SetStageGuideShow(true);
+        data = GameHost.BootReturningHome(data);
         GameRecord.MaxPassedLevel = GameRecord.TutorialLevelCount + 3;
         GameRecord.CurrentLevel = GameRecord.MaxPassedLevel + 1;
         Host.RunFrames(10);

@@ -9,10 +9,7 @@ public class ShowcaseTests
     // rare: the rare stickman just won, as the lucky spin leaves it for the home page.
     private static string BootHome(string data = null, int rare = -1)
     {
-        data = GameHost.Boot("HomeNew", data);
-        CPlayerPrefs.SetFirstTimePlay(false);
-        CPlayerPrefs.SetBool("welcome_back_first_time", false);
-        CPlayerPrefs.SetStageGuideShow(true);
+        data = GameHost.BootReturningHome(data);
         GameRecord.MaxPassedLevel = GameRecord.TutorialLevelCount + 8;
         GameRecord.CurrentLevel = GameRecord.MaxPassedLevel + 1;
         GameRecord.AddHearts(12 - GameRecord.HeartCount);

@@ -127,22 +127,15 @@ namespace UnityEngine.UI
                 content.anchoredPosition += new Vector2(0, Input.GetTouch(0).deltaPosition.y);
         }
 
-        // as Unity at the frame's end: a grid sizes its content (rows of cell height and spacing, below the top
-        // padding), the content is kept within the scroll range, and a moved content (also by code setting its
-        // anchoredPosition) fires onValueChanged
+        // as Unity at the frame's end: a grid sizes its content, the content is kept within the scroll range, and a
+        // moved content (also by code setting its anchoredPosition) fires onValueChanged
         void LateUpdate()
         {
             if (content == null)
                 return;
             var grid = content.GetComponent<GridLayoutGroup>();
             if (grid != null)
-            {
-                int cells = 0;
-                foreach (Transform child in content)
-                    if (child.gameObject.activeSelf) cells++;
-                int rows = (cells + grid.constraintCount - 1) / grid.constraintCount;
-                content.sizeDelta = new Vector2(content.sizeDelta.x, grid.padding.top + rows * (grid.cellSize.y + grid.spacing.y));
-            }
+                content.sizeDelta = new Vector2(content.sizeDelta.x, grid.PreferredHeight());
             float range = Mathf.Max(0, content.rect.height - View().rect.height);
             content.anchoredPosition = new Vector2(content.anchoredPosition.x, Mathf.Clamp(content.anchoredPosition.y, 0, range));
             if (content.anchoredPosition == lastPosition)
@@ -180,6 +173,16 @@ namespace UnityEngine.UI
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
         public int constraintCount = 2;
+
+        // as Unity's layout with a content size fitter: rows of its active children, each cell height and spacing
+        // high, below the top padding
+        internal float PreferredHeight()
+        {
+            int cells = 0;
+            foreach (Transform child in transform)
+                if (child.gameObject.activeSelf) cells++;
+            return padding.top + (cells + constraintCount - 1) / constraintCount * (cellSize.y + spacing.y);
+        }
     }
 
     public class ContentSizeFitter : UIBehaviour { }
