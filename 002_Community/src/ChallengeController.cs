@@ -50,6 +50,7 @@ public class ChallengeController : BasePageController
             hud.timerProgress.OnTimeChanged -= OnTimeChanged;
             hud.timerProgress.Stop();
         }
+        shopBtnSeq.Kill();
 
         Instance = null;
     }
@@ -667,6 +668,17 @@ public class ChallengeController : BasePageController
         }
     }
 
+    private bool isTapped = false;
+
+    protected override void Update()
+    {
+        base.Update();
+        if (Input.GetMouseButtonDown(0))
+        {
+            isTapped = true;
+        }
+    }
+
     private void FixedUpdate()
     {
 
@@ -676,8 +688,9 @@ public class ChallengeController : BasePageController
             var velocity = ball.MyRigidBody.velocity;
             ballPosition = ball.transform.position;
 
-            if (Input.GetMouseButtonDown(0))
+            if (isTapped)
             {
+                isTapped = false;
                 if (!isTimeout)
                 {
                     var mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
