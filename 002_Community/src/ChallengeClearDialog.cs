@@ -154,6 +154,7 @@ public class ChallengeClearDialog : Dialog<ChallengeClearDialogContext> {
 
         SoundHelper.Button();
 
+        bool isFreeRevive = isShowReviveFirstTime;
         if (isShowReviveFirstTime)
         {
             isShowReviveFirstTime = false;
@@ -175,7 +176,7 @@ public class ChallengeClearDialog : Dialog<ChallengeClearDialogContext> {
 
         PlatformUtils.ReportRealTimeEvent(Tag, "click_video_btn", string.Empty);
 		PlatformUtils.ReportEvent(Tag, "ad_click", "1");
-        PlatformUtils.ReportEvent(Tag, "yes", !isShowReviveFirstTime ? "0" : "1");
+        PlatformUtils.ReportEvent(Tag, "yes", !isFreeRevive ? "0" : "1");
 
         UserBehaviorUtil.TrackUserBehavior ("cl_continue", "yes", true);
     }
@@ -183,6 +184,7 @@ public class ChallengeClearDialog : Dialog<ChallengeClearDialogContext> {
     public override void Close() {
         tweener.Kill();
         tweener = null;
+        StopVideoButtonAnim(watchVideoBtn);
         base.Close();
     }
 
@@ -231,9 +233,6 @@ public class ChallengeClearDialog : Dialog<ChallengeClearDialogContext> {
             watchVideoLoading.gameObject.SetActive(false);
             watchVideoTxt.gameObject.SetActive(false);
         }
-        watchVideoBtn.interactable = true;
-        watchVideoLoading.gameObject.SetActive(false);
-        videoImage.gameObject.SetActive(true);
 
         if (! isShowReviveFirstTime & isLoaded)
             PlatformUtils.ReportEvent(Tag, "ad_fill", "1");

@@ -159,8 +159,6 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
         {
             return;
         }
-        ChallengeInfos.Instance.RecordContinueCount();
-
         isClickVideoBtn = true;
         SoundHelper.Button();
         VideoController.Instance.TryLookVideo(ChallengeInfos.Instance.GetCurrentChapterId() < 2 ? AppHintRewardAd.ChallengeContinue : AppHintRewardAd.ChallengeContinue2);
@@ -173,6 +171,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
     public override void Close() {
         tweener.Kill();
         tweener = null;
+        StopVideoButtonAnim(watchVideoBtn);
         isCancled = true;
         base.Close();
     }
@@ -180,6 +179,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
     void OnVideoClosed(AppEvent evt) {
         if (isRewarded) {
             isRewarded = false;
+            ChallengeInfos.Instance.RecordContinueCount();
             watchVideoBtn.gameObject.SetActive(false);
             Close();
             Reg.EventDispatcher.DispatchEvent("restart_game"); 

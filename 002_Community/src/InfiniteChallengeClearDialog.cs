@@ -179,6 +179,7 @@ public class InfiniteChallengeClearDialog : Dialog<InfiniteChallengeClearDialogC
         isClickVideoBtn = true;
         ChallengeInfos.Instance.RecordContinueCount();
         SoundHelper.Button();
+        bool isFreeRevive = isShowReviveFirstTime;
         if (isShowReviveFirstTime)
         {
             isShowReviveFirstTime = false;
@@ -202,13 +203,14 @@ public class InfiniteChallengeClearDialog : Dialog<InfiniteChallengeClearDialogC
         
         PlatformUtils.ReportRealTimeEvent(Tag, "click_video_btn", "");
         PlatformUtils.ReportEvent(Tag, "ad_click", "1");
-        PlatformUtils.ReportEvent(Tag, "yes", !isShowReviveFirstTime ? "0" : "1");
+        PlatformUtils.ReportEvent(Tag, "yes", !isFreeRevive ? "0" : "1");
         UserBehaviorUtil.TrackUserBehavior("cl_continue",
             "yes", true);
     }
     public override void Close() {
         tweener?.Kill();
         tweener = null;
+        StopVideoButtonAnim(watchVideoBtn);
         isCounting = false;
         base.Close();
     }
@@ -254,9 +256,6 @@ public class InfiniteChallengeClearDialog : Dialog<InfiniteChallengeClearDialogC
             watchVideoLoading.gameObject.SetActive(false);
             watchVideoTxt.gameObject.SetActive(false);
         }
-        watchVideoBtn.interactable = true;
-        watchVideoLoading.gameObject.SetActive(false);
-        videoImage.gameObject.SetActive(true);
         if (!isShowReviveFirstTime & isLoaded)
             PlatformUtils.ReportEvent(Tag, "ad_fill", "1");
     }

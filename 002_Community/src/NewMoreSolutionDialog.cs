@@ -206,6 +206,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
         // Setting the flag first stops Update from calling this again on later frames before the
         // object is gone.
         isCancled = true;
+        StopVideoButtonAnim(videoButton);
         Close();
         this.dialogContext.WinContext.ShowGameCenter = showGameCenter;
         DialogUtil.ShowDialogWithContext<WinPageDialogContext>("WinPageDialog", this.dialogContext.WinContext);

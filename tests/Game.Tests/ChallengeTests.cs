@@ -142,6 +142,8 @@ public class ChallengeTests
         Assert.Equal("3", Text("highScoreTxt"));
         Assert.Equal("NEW RECORD", Text("highScoreLabel"));
         Assert.Equal(2, GameRecord.GetRemainingCount(5));
+        // the first revive is free: its button shows no video icon
+        Assert.False(Shown("videoImage"));
 
         Assert.Null(Host.Click("watchVideoBtn"));
         Host.RunFrames(60);
