@@ -349,7 +349,7 @@ public class GameRecord
 
     public static int GetHintRetryNumByRealId(int level) {
         
-        int realId = GetRealLevelId(CurrentLevel);
+        int realId = GetRealLevelId(level);
 
         if (hintRetryNumDic.ContainsKey(realId))
         {
@@ -470,7 +470,7 @@ public class GameRecord
                 return challengeCellInfos;
             }
 
-            challengeCellInfos = new List<LevelCellInfo>(MaxAvailableLevel);
+            challengeCellInfos = new List<LevelCellInfo>(MaxLevelCount);
             for (int i = 1; i <= MaxLevelCount; i++)
             {
                 challengeCellInfos.Add(new LevelCellInfo
@@ -785,7 +785,7 @@ public class GameRecord
 
     static int GetBasicLevelRewardCoins(int order)
     {
-        var chapter = GetChapterByLevel(order);
+        var chapter = GetChapterByLevel(Math.Min(order, LevelOrder.Count));
         int chapterId = chapter.id;
         int rewardCoins = BASIC_COINS_REWARDED + ((chapterId - 1) * MORE_COINS_REWARDED_EVERY_CHAPTER);
         return rewardCoins;
@@ -810,7 +810,7 @@ public class GameRecord
         int curRewardPercent = PercentRewardForStars[currentStars] - PercentRewardForStars[levelStar];
 
         // 该局真实的奖励金币数
-        var coins = basicLevelReardCoins * curRewardPercent;
+        var coins = basicLevelReardCoins * curRewardPercent / 100;
         return coins <= 0 ? 0 : coins;
     }
 

@@ -194,10 +194,14 @@ public class UserBehaviour {
 			this.currentConsumedInk = 0;
 			this.retryCount = 0;
 			this.retryCountForShowHint = 0;
+			this.retryCountForInterstialAd = 0;
+			this.retryCountForHintAd = 0;
+			this.retryCountForDoubleAd = 0;
 			this.failCount = 0;
 			this.useHintCount = 0;
 			this.passCount = 0;
 			this.passTotalInk = 0;
+			this.curLevelRetryIntervalForShowHint = GetShowHintInterval(GameRecord.GetDisplayLevel(level));
 		}
 		
 		this.currentLevel = level;

@@ -91,6 +91,9 @@ public class UserStrategy {
     public static void VisitCommunity() {
         
         int currentTimeStamp = TimeUtil.GetCurentUnixTimeStamp();
+        if (TimeUtil.IsLater(currentTimeStamp, PlayerPrefs.GetInt(PREF_KEY_VISIT_COMMUNITY_TIME))) {
+            PlayerPrefs.SetInt(PREF_KEY_VISIT_COMMUNITY_COUNT, 0);
+        }
         PlayerPrefs.SetInt(PREF_KEY_VISIT_COMMUNITY_TIME, currentTimeStamp);
         int visitCount = PlayerPrefs.GetInt(PREF_KEY_VISIT_COMMUNITY_COUNT, 0);
         PlayerPrefs.SetInt(PREF_KEY_VISIT_COMMUNITY_COUNT, visitCount + 1);

@@ -33,8 +33,14 @@ public class GameRecordTests
         Assert.Equal(2, GameRecord.StarInfo.GetChapterStar(3) - GameRecord.StarInfo.GetLevelStar(31) * 0
             - SumOtherLevels(3, 30));
         int basic = GameRecord.BASIC_COINS_REWARDED + (3 - 1) * GameRecord.MORE_COINS_REWARDED_EVERY_CHAPTER;
-        Assert.Equal(basic * (100 - 60), GameRecord.GetRewardCoins(3));
+        Assert.Equal(basic * (100 - 60) / 100, GameRecord.GetRewardCoins(3));
         Assert.Equal(0, GameRecord.GetRewardCoins(2));
+
+        // past the last level the reward is that of the last chapter
+        GameRecord.CurrentLevel = GameRecord.MaxLevelCount + 1;
+        int lastChapter = GameRecord.ChapterInfos[GameRecord.ChapterInfos.Count - 1].id;
+        Assert.Equal(GameRecord.BASIC_COINS_REWARDED + (lastChapter - 1) * GameRecord.MORE_COINS_REWARDED_EVERY_CHAPTER,
+            GameRecord.GetRewardCoins(3));
     }
 
     private static int SumOtherLevels(int chapterId, int except)
@@ -60,6 +66,15 @@ public class GameRecordTests
         Assert.Equal(11, GameRecord.MaxPassedLevel);
         Assert.Equal(11, PlayerPrefs.GetInt("new_max_passed_level"));
         Assert.Equal(11, PlayerPrefs.GetInt("new_current_level"));
+    }
+
+    [Fact]
+    public void TheChallengeLevelListHoldsEveryLevelOfTheChallenge()
+    {
+        SceneNavigator.mIsChallenge = true;
+        ChallengeInfos.Instance.StartChallenge(1);
+        Assert.Equal(ChallengeInfos.Instance.currentChallenge.GetLevelCount(), GameRecord.getAvailableLevelsInfos().Count);
+        SceneNavigator.mIsChallenge = false;
     }
 
     [Fact]

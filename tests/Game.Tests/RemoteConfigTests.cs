@@ -41,6 +41,9 @@ public class RemoteConfigTests
         GameHost.Boot("Level30", folder);
         Host.RunFrames(2);
         GameRecord.CurrentLevel = 30;
+        // yesterday's three community visits leave today's three
+        PlayerPrefs.SetInt("us_visit_community_count", 3);
+        PlayerPrefs.SetInt("us_visit_community_time", Utils.TimeUtil.GetCurentUnixTimeStamp() - 86400);
         DialogUtil.ShowDialogWithContext("WinPageDialog",
             new WinPageDialogContext(true, 150, 0, 2, true, false, false, GiftType.None, null));
         Host.RunFrames(120);
@@ -48,5 +51,6 @@ public class RemoteConfigTests
         Host.RunFrames(10);
         // display level 25 is past the default free level 20, where watching costs
         Assert.Null(GameObject.Find("WatchPlayBackDialog"));
+        Assert.Equal(2, UserStrategy.GetRemainingVisitCommunityCount());
     }
 }
