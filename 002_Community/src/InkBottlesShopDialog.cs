@@ -123,6 +123,11 @@ public class InkBottlesShopDialog : Dialog {
     }
 
     void LoadShopItems() {
+        if (items != null) {
+            foreach (var item in items) {
+                Destroy(item.gameObject);
+            }
+        }
         items = new List<BottleShopItem>();
         foreach (var info in BallManager.Instance.GetBallInfos()) {
             BottleShopItem shopItem = Instantiate(shopItemPrefab, scrollContent);
@@ -234,7 +239,9 @@ public class InkBottlesShopDialog : Dialog {
         classicThemeSelectButton.onClick.AddListener(OnThemeClassicSelect);
         skyThemeSelectButton.onClick.AddListener(OnThemeSkySelect);
         candyThemeSelectButton.onClick.AddListener(OnThemeCandySelect);
+        skyThemeCostButton.onClick.RemoveListener(OnBuySkyTheme);
         skyThemeCostButton.onClick.AddListener(OnBuySkyTheme);
+        candyThemeCostButton.onClick.RemoveListener(OnBuyCandyTheme);
         candyThemeCostButton.onClick.AddListener(OnBuyCandyTheme);
     }
     

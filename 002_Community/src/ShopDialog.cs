@@ -283,6 +283,7 @@ public class ShopDialog : Dialog
             if (this.isRewarded)
             {
                 AddCoinsAnimation.AddCoins(200, this.adCoin.position, true);
+                this.isRewarded = false;
             }
      
         this.UpdateSupplyInfo();

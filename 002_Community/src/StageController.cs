@@ -523,7 +523,7 @@ public class StageController : MonoBehaviour
         compliment.sprite = CollectionHelper.GetRandomItem(complimentSprites);
         Timer.Schedule(2, () => 
         {
-            Destroy(compliment);
+            Destroy(compliment.gameObject);
         }, this);
         if (UnityEngine.Random.Range(0, 2) == 0)
         {

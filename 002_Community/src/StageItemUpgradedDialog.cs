@@ -17,6 +17,7 @@ public class StageItemUpgradedDialogContext : DialogContext {
         this.title = title;
         this.name = name;
         this.onButtonClick = onButtonClick;
+        this.Scale = 1;
     }
     
     public StageItemUpgradedDialogContext(GameObject prefab, Sprite image, string title, string name, string buttonName, System.Action onButtonClick, float imageScale, string from = null) : base(from) {

@@ -78,7 +78,8 @@ public class VIPDailyRewardDialog : Dialog<VIPDailyRewardDialogContext>
                 coinParticleSystem.Play();
             }
 
-            coinsText.text = string.Format("+{0}", dialogContext.Coin);
+            if (dialogContext != null)
+                coinsText.text = string.Format("+{0}", dialogContext.Coin);
         }
 
         mulitpleRewardContainer.SetActive(isMultipleReward);

@@ -138,7 +138,7 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 		{
 			result = $"{heartsCount / 1E+06f:#,##0.#}M";
 		}
-		else if (GameRecord.HeartCount > 1000000f)
+		else if (heartsCount > 1000000f)
 		{
 			result = $"{heartsCount / 1000f:#,##0.#}K";
 		}
@@ -241,6 +241,11 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 
 	private void OnVideoClosed(AppEvent evt)
 	{
+		if (isRewarded)
+		{
+			return;
+		}
+		isRewarded = true;
 		float num = initReward;
 		if (hasReward)
 		{

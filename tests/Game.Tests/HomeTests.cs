@@ -48,6 +48,9 @@ public class HomeTests
         Host.RunFrames(200);
         Assert.Equal(2, StickUpgradeManager.Instance.GetStageLevel());
         Assert.Equal(2, PlayerPrefs.GetInt("stage_level"));
+        // The cheers' compliments are gone a little after.
+        Host.RunFrames(150);
+        Assert.Null(GameObject.Find("complimentPrefab(Clone)"));
     }
 
     [Fact]
@@ -69,6 +72,16 @@ public class HomeTests
         Assert.True(GameRecord.CoinsVolume < 100 - cost);
         Host.RunFrames(120);
         Assert.NotNull(GameObject.Find("StageItemUpgradedDialog"));
+    }
+
+    [Fact]
+    public void TheUpgradedDialogShowsASpriteAtItsOwnSize()
+    {
+        BootHome(3);
+        Sprite sprite = Sprite.Create(new Texture2D(120, 80), new Rect(0, 0, 120, 80), Vector2.zero);
+        DialogUtil.ShowDialogWithContext("StageItemUpgradedDialog", new StageItemUpgradedDialogContext(null, sprite, "REWARD", "RARE", null));
+        Host.RunFrames(5);
+        Assert.Equal(new Vector2(120, 80), GameObject.Find("StageItemUpgradedDialog/image").GetComponent<RectTransform>().sizeDelta);
     }
 
     [Fact]
@@ -96,6 +109,10 @@ public class HomeTests
         Assert.NotNull(GameObject.Find("WelcomeBackStageDialog"));
         Assert.Null(Host.Send("WelcomeBackStageDialog", "OnClaimClicked", null));
         Assert.True(GameRecord.HeartCount > 0);
+        float claimed = GameRecord.HeartCount;
+        Assert.Null(Host.Send("WelcomeBackStageDialog", "OnVideoClicked", null));
+        Host.RunFrames(5);
+        Assert.Equal(claimed, GameRecord.HeartCount);
     }
 
     [Fact]

@@ -166,6 +166,21 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
+    public void TheItemsShopGiftVideoRefreshesItsCellsWithoutCopiesAndAThemeIsPaidOnce()
+    {
+        BootHome();
+        SetCoins(5000);
+        int cells = OpenItemsShop().Length;
+        Host.Touch(TouchPhase.Began, 100, 30);
+        Host.Touch(TouchPhase.Ended, 100, 30);
+        Host.RunFrames(5);
+        Assert.True(Shown("GiftRemindDialog"));
+        Assert.Equal(cells, GameObject.Find("InkBottlesShopDialog").GetComponentsInChildren<BottleShopItem>().Length);
+        Assert.Null(Host.Click("skyThemeCostButton"));
+        Assert.Equal(3000f, GameRecord.CoinsVolume);
+    }
+
+    [Fact]
     public void ColoursCostAThousandThemesTwoThousandAndOwnedThemesSwitchFree()
     {
         string data = BootHome();
