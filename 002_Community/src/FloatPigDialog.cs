@@ -185,7 +185,7 @@ public class FloatPigDialog : Dialog<FloatPigDialogContext>
 
     public void OnCloseClicked()
     {
-        if (rewardIndex != 1) {
+        if (rewardIndex != 1 && !isClicked) {
             AddCoinsAnimation.AddCoins(rewardCoin, rewardImage.transform.position, true);   
         }
 
@@ -193,6 +193,7 @@ public class FloatPigDialog : Dialog<FloatPigDialogContext>
     }
 
     private void OnDestroy() {
+        tweener.Kill();
         Reg.EventDispatcher.RemoveEventListener<AppEvent<string>>("BoostVideoRewarded", OnVideoReward);
         Reg.EventDispatcher.RemoveEventListener<AppEvent>("BoostVideoLoaded", OnVideoLoaded);
         Reg.EventDispatcher.RemoveEventListener<AppEvent>("BoostVideoClosed", OnVideoClosed);
@@ -239,6 +240,7 @@ public class FloatPigDialog : Dialog<FloatPigDialogContext>
             {
                 AddCoinsAnimation.AddCoins(rewardCoin * multiple, rewardImage.transform.position, 3);
                 needDelayToClose = true;
+                isClicked = true;
             }
             isRewarded = false;
         }

@@ -185,6 +185,7 @@ public class FreeCoinsGiftDialog : Dialog
         if (isRewarded)
         {
             AddCoinsAnimation.AddCoins(rewardCoins, videoCoinImage.rectTransform.position);
+            isRewarded = false;
         }
 
         UpdateVideoCoinButton();

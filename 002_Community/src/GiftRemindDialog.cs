@@ -199,8 +199,8 @@ public class GiftRemindDialog : Dialog<GiftRemindDialogContext>
 				if (isAdLoaded)
 				{
 					UpdateVideoButton(true);
-					watchVideoBtn.onClick.AddListener(OnVideoClicked);
 				}
+				watchVideoBtn.onClick.AddListener(OnVideoClicked);
 
 				Reg.EventDispatcher.AddEventListener<AppEvent>("FLSVideoLoaded", OnVideoLoaded);
 				Reg.EventDispatcher.AddEventListener<AppEvent<string>>("FLSVideoRewarded", OnVideoReward);
@@ -254,7 +254,9 @@ public class GiftRemindDialog : Dialog<GiftRemindDialogContext>
 		// dispatches get_free_hint instead.
 		if (dialogContext.Type == GiftType.Coin_100 ||
             dialogContext.Type == GiftType.Coin_50 ||
-            dialogContext.Type == GiftType.Coin_200)
+            dialogContext.Type == GiftType.Coin_250 ||
+            dialogContext.Type == GiftType.Coin_150 || dialogContext.Type == GiftType.Coin_300 ||
+            dialogContext.Type == GiftType.Coin_500 || dialogContext.Type == GiftType.Coin_200)
 		{
 			if (!dialogContext.IsFromNotify)
 				AddCoinsAnimation.AddCoins(dialogContext.TypeValue, image.transform.position);
@@ -273,14 +275,16 @@ public class GiftRemindDialog : Dialog<GiftRemindDialogContext>
 	{
 		if (dialogContext.Type == GiftType.Coin_100 ||
             dialogContext.Type == GiftType.Coin_50 || 
-            dialogContext.Type == GiftType.Coin_200)
+            dialogContext.Type == GiftType.Coin_250 ||
+            dialogContext.Type == GiftType.Coin_150 || dialogContext.Type == GiftType.Coin_300 ||
+            dialogContext.Type == GiftType.Coin_500 || dialogContext.Type == GiftType.Coin_200)
 		{
 			AddCoinsAnimation.AddCoins(dialogContext.TypeValue, image.transform.position);
 			
 			if (dialogContext.IsFromFloatLuckySpin)
 				Reg.EventDispatcher.DispatchEvent(new AppEvent("close_dialog"));
 		}
-		else if (dialogContext.IsFromNotify && dialogContext.Type == GiftType.Ball && dialogContext.BallType != BallType.Normal)
+		else if (dialogContext.IsFromNotify && (dialogContext.Type == GiftType.Ball || dialogContext.Type == GiftType.EffectBall || dialogContext.Type == GiftType.Ball_RandomCoin) && dialogContext.BallType != BallType.Normal)
 		{
 			BallManager.Instance.SelectBall(dialogContext.BallType);
 			Reg.EventDispatcher.DispatchEvent(new AppEvent("start_game"));
@@ -303,6 +307,8 @@ public class GiftRemindDialog : Dialog<GiftRemindDialogContext>
 
 	void OnDestroy()
 	{
+		tweener.Kill();
+
 		// Unity's overloaded bool test also treats a destroyed component as false.
 		if (rewardImageAnim)
 		{

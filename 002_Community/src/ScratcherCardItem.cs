@@ -131,12 +131,10 @@ public class ScratcherCardItem : MonoBehaviour
         } else if (mCurGiftType == GiftType.Stickman) {
             StickUpgradeItem rareStickmanItem = StickUpgradeManager.Instance.GetRareStickmanItem(false);
 
-            if(rareStickmanItem == null) {
-                return;
+            if(rareStickmanItem != null) {
+                image.sprite = StickUpgradeManager.Instance.GetStickmanSprite(rareStickmanItem);
+                image.SetNativeSize();
             }
-
-            image.sprite = StickUpgradeManager.Instance.GetStickmanSprite(rareStickmanItem);
-            image.SetNativeSize();
         }else if (mCurGiftType == GiftType.Boost1 || mCurGiftType == GiftType.Boost2) {
             image.sprite = (mCurGiftType == GiftType.Boost2) ? twoRocketImage : oneRocketImg;
             image.SetNativeSize();

@@ -340,6 +340,7 @@ public class SpinRewardDialog : Dialog<SpinRewardDialogContext> {
     private void RewardStickman(bool canSpinAgain, bool isDelayClose) {
         var rareStickmanItem = StickUpgradeManager.Instance.GetRareStickmanItem(false);
         if (rareStickmanItem == null) {
+            this.AfterGetReward(canSpinAgain, isDelayClose);
             return;
         }
         Sprite stickman = StickUpgradeManager.Instance.GetStickmanSprite(rareStickmanItem);

@@ -70,6 +70,10 @@ public class SpinRewardItem : MonoBehaviour
         itemBg.gameObject.SetActive(true);
         questinoMarkImage.gameObject.SetActive(false);
         ballPart.SetActive(false);
+        itemImage2.gameObject.SetActive(false);
+        itemImage3.gameObject.SetActive(false);
+        numImage.gameObject.SetActive(false);
+        rareMaskImage.gameObject.SetActive(false);
 
         switch (itemValue.itemType)
         {

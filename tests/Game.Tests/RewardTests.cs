@@ -165,6 +165,26 @@ public class RewardTests : System.IDisposable
         Assert.True(Shown("Line"));
     }
 
+    // Every coin gift pays the amount it shows, claimed or closed.
+    [Fact]
+    public void EveryCoinGiftPaysTheAmountItShows()
+    {
+        BootLevel();
+        float coins = GameRecord.CoinsVolume;
+        var gifts = new[] { GiftType.Coin_150, GiftType.Coin_250, GiftType.Coin_300, GiftType.Coin_500 };
+        var amounts = new[] { 150, 250, 300, 500 };
+        for (int i = 0; i < gifts.Length; i++)
+        {
+            DialogUtil.ShowDialogWithContext("GiftRemindDialog", new GiftRemindDialogContext(gifts[i], amounts[i], false));
+            Host.RunFrames(1);
+            Assert.Equal("+" + amounts[i], Text("GiftRemindDialog/dialogContainer/messageText"));
+            Assert.Null(Host.Send("GiftRemindDialog", i % 2 == 0 ? "OnPositiveButtonClick" : "OnCloseClicked", null));
+            Host.RunFrames(2);
+            coins += amounts[i];
+            Assert.Equal(coins, GameRecord.CoinsVolume);
+        }
+    }
+
     // Hints are 20 in 100 below display level 40 and 5 in 100 from it; 50 coins are the likeliest.
     [Fact]
     public void TheSmallSpinsChancesFollowTheLevel()
@@ -354,6 +374,8 @@ public class RewardTests : System.IDisposable
         int free = int.Parse(Text("FloatPigDialog/dialogContainer/coinRewardText/coinText"));
         Assert.InRange(free, 30, 49);
         Assert.Null(Host.Send("FloatPigDialog", "OnFreeClicked", null));
+        Host.RunFrames(20);
+        Assert.Null(Host.Send("FloatPigDialog", "OnCloseClicked", null));
         Host.RunFrames(70);
         Assert.Equal(coins + free, GameRecord.CoinsVolume);
         Assert.False(Shown("FloatPigDialog"));
@@ -368,6 +390,17 @@ public class RewardTests : System.IDisposable
         Host.RunFrames(2);
         Assert.Equal("30s", Text("boosterButton/timeText"));
         Assert.False(Shown("FloatPigDialog"));
+
+        // The coins won by video are not paid again by a close before the dialog closes itself.
+        coins = GameRecord.CoinsVolume;
+        DialogUtil.ShowDialogWithContext("FloatPigDialog", new FloatPigDialogContext(true));
+        Host.RunFrames(1);
+        int reward = int.Parse(Text("FloatPigDialog/dialogContainer/coinRewardText/coinText"));
+        Assert.Null(Host.Send("FloatPigDialog", "OnVideoClicked", null));
+        Host.RunFrames(2);
+        Assert.Null(Host.Send("FloatPigDialog", "OnCloseClicked", null));
+        Host.RunFrames(70);
+        Assert.Equal(coins + 6 * reward, GameRecord.CoinsVolume);
     }
 
     [Fact]
