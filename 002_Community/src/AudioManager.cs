@@ -23,6 +23,7 @@ public class AudioManager : MonoSingleton<AudioManager> {
     private AudioSource stageSong3;
 
     private bool isPlayingStageSong = false;
+    private Coroutine stageSong3Timer;
 
     public void PlaySound(string path)
     {
@@ -102,6 +103,10 @@ public class AudioManager : MonoSingleton<AudioManager> {
     public void PlayStageSong()
     {
         isPlayingStageSong = true;
+        if (stageSong3Timer != null)
+        {
+            StopCoroutine(stageSong3Timer);
+        }
         if (stageSong2.isPlaying)
         {
             stageSong2.Stop();
@@ -128,7 +133,7 @@ public class AudioManager : MonoSingleton<AudioManager> {
 
             stageSong2.Play();
             
-            Timer.Schedule(stageSong2.clip.length, () => {
+            stageSong3Timer = Timer.Schedule(stageSong2.clip.length, () => {
                 if (isPlayingStageSong)
                 {
                     this.PlayStageSong3();

@@ -33,7 +33,7 @@ public class CameraSmoothlyMove : MonoBehaviour
 
         timeTotal += Time.deltaTime;
 
-        Vector3 toPosition = new Vector3();
+        Vector3 toPosition = transform.position;
         if (isMoveX)
             toPosition.x = to.x + offsetX;
         if (isMoveY)
@@ -54,7 +54,7 @@ public class CameraSmoothlyMove : MonoBehaviour
     {
         this.from = from.transform.position;
         this.to = to.transform.position;
-        var markerPosition = new Vector3();
+        var markerPosition = transform.position;
         if (isMoveX) markerPosition.x = this.from.x;
         if (isMoveY) markerPosition.y = this.from.y;
         markerPosition.z = this.from.z;
@@ -62,6 +62,8 @@ public class CameraSmoothlyMove : MonoBehaviour
         SetPosition(markerPosition);
         OnStop = actionStop;
         this.speed = speed;
+        delayTotal = 0;
+        timeTotal = 0;
         isStarting = true;
     }
 

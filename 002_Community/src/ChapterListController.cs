@@ -175,7 +175,7 @@ public class ChapterListController : BasePageController {
             this.RecycleCell(i);
         }
 
-        for (int i = newMaxCellIndex; i >= this.minCellIndex && i < this.maxCellIndex; i++)
+        for (int i = Mathf.Max(newMaxCellIndex, this.minCellIndex); i < this.maxCellIndex; i++)
         {
             this.RecycleCell(i);
         }

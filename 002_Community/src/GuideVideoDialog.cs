@@ -41,6 +41,7 @@ public class GuideVideoDialog : Dialog
 	{
         videoPlayer.prepareCompleted -= OnVideoPrepared;
         videoPlayer.loopPointReached -= OnEndReached;
+        Destroy(videoPlayer.targetTexture);
     }
 
     public override void Show()
@@ -61,12 +62,17 @@ public class GuideVideoDialog : Dialog
 	private void ResumePlaying()
 	{
 		videoPlayer.Play();
-		bgAudio.Play();
+		bgAudio.UnPause();
+		if (!bgAudio.isPlaying)
+		{
+			bgAudio.Play();
+		}
 	}
 
 	private void PausePlaying()
 	{
         videoPlayer.Pause();
+        bgAudio.Pause();
     }
 
     public void OnCloseClicked()

@@ -365,8 +365,9 @@ public class LevelListController : BasePageController
         {
             RecycleCell(i);
         }
-        // Recycles previously bound cells from the new maximum up to the old maximum.
-        for (int i = newMaxCellIndex; i >= minCellIndex && i < maxCellIndex; i++)
+        // Recycles previously bound cells from the new maximum, or the old minimum if higher, up to the
+        // old maximum.
+        for (int i = Mathf.Max(newMaxCellIndex, minCellIndex); i < maxCellIndex; i++)
         {
             RecycleCell(i);
         }

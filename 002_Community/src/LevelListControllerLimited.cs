@@ -320,8 +320,9 @@ public class LevelListControllerLimited : BasePageController
         {
             RecycleCell(i);
         }
-        // Recycles formerly bound cells from the new maximum up to the old one.
-        for (int i = newMaxCellIndex; i >= minCellIndex && i < maxCellIndex; i++)
+        // Recycles formerly bound cells from the new maximum, or the old minimum if higher, up to the old
+        // maximum.
+        for (int i = Mathf.Max(newMaxCellIndex, minCellIndex); i < maxCellIndex; i++)
         {
             RecycleCell(i);
         }
@@ -394,9 +395,9 @@ public class LevelListControllerLimited : BasePageController
     void ScrollToLevel(int level)
     {
         Vector2 position = scrollRect.content.anchoredPosition;
-        // The row is found by integer division by the column count: with 3 columns and startLevel
-        // 1, level 8 gives 7 / 3 = 2 rows down.
-        position.y = (level - startLevel) / gridLayoutGroup.constraintCount * GetCellHeight();
+        // The row is found by integer division by the column count, counted from the first listed
+        // level: with 3 columns and level 1 listed first, level 8 gives 7 / 3 = 2 rows down.
+        position.y = (level - levelInfos[0].Level) / gridLayoutGroup.constraintCount * GetCellHeight();
         scrollRect.content.anchoredPosition = position;
     }
 

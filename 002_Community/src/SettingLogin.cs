@@ -168,6 +168,7 @@ public class SettingLogin : MonoBehaviour
     {
         RefreshUI();
         NotifyUserInfoUpdated();
+        StartCoroutine(LoadPhoto());
     }
 
     public void OnSubscribeSuccess(AppEvent appEvent)

@@ -79,6 +79,7 @@ public class VideoPlayerDialog : Dialog<VideoPlayerContext>
     {
         videoPlayer.prepareCompleted -= OnVideoPrepared;
         videoPlayer.loopPointReached -= OnEndReached;
+        Destroy(videoPlayer.targetTexture);
     }
 
     void LateUpdate()

@@ -144,4 +144,23 @@ public class HomeTests
         Assert.True(manager.UpgradeItem(StickUpgradeType.Stickman) == false);
         Assert.Equal(2f * 1.04f, manager.GetHeartCountPerTap(), 3);
     }
+
+    // A cheer plays the song's high part (here a minute long); some 20 s after the last cheer the stage song is back,
+    // and the high part's third part does not start over it.
+    [Fact]
+    public void AfterACheerTheStageSongGoesBackToNormalAlone()
+    {
+        GameHost.Boot();
+        GameOptions.Instance.IsMusicOn = true;
+        CPlayerPrefs.SetFirstTimePlay(false);
+        CPlayerPrefs.SetBool("welcome_back_first_time", false);
+        CPlayerPrefs.SetStageGuideShow(true);
+        GameObject.Find("AudioManager/stageSong2").GetComponent<AudioSource>().clip.length = 60f;
+        Host.RunFrames(820);
+        TapStage(20);
+        Assert.True(GameObject.Find("AudioManager/stageSong2").GetComponent<AudioSource>().isPlaying);
+        Host.RunFrames(60 * 65);
+        Assert.True(GameObject.Find("AudioManager/stageSong").GetComponent<AudioSource>().isPlaying);
+        Assert.False(GameObject.Find("AudioManager/stageSong3").GetComponent<AudioSource>().isPlaying);
+    }
 }

@@ -188,6 +188,18 @@ public class ListTests : IDisposable
         Assert.False(Shown("LevelElement65"));
     }
 
+    // A fling carries the list from its last rows to its top in one frame: the rows it leaves hand their elements on.
+    [Fact]
+    public void AFlingPastAllTheShownRowsReusesTheirElements()
+    {
+        BootLevelList(64);
+        GameObject.Find("Canvas/Scroll View").GetComponent<ScrollRect>().content.anchoredPosition = Vector2.zero;
+        Host.RunFrames(1);
+        Assert.True(Shown("LevelElement46"));
+        Assert.False(Shown("LevelElement65"));
+        Assert.Equal(6, GameObject.Find("scrollContent").GetComponentsInChildren<LevelElement>().Length);
+    }
+
     // The tutorial chapter hides its progress bars, yet still sets them before its cells are bound.
     [Fact]
     public void TheTutorialChaptersListBindsItsCells()

@@ -21,6 +21,7 @@ public class RemainingComponentsTests
         PlatformUtils.PlayVideo("file:///tmp/play.mp4");
         Host.RunFrames(2);
         var player = Part<VideoPlayer>("videoPlayer");
+        var texture = player.targetTexture;
         Assert.Equal("file:///tmp/play.mp4", player.url);
         Assert.True(player.isPlaying);
         Assert.Null(Part<Image>("loadingObject"));
@@ -41,6 +42,8 @@ public class RemainingComponentsTests
         Host.Send("VideoPlayerDialog", "OnCloseClicked", null);
         Host.RunFrames(20);
         Assert.Null(GameObject.Find("VideoPlayerDialog"));
+        // its screen-sized texture goes with it
+        Assert.True(texture == null);
     }
 
     [Fact]
@@ -115,6 +118,12 @@ public class RemainingComponentsTests
         Assert.True(stopped);
         Assert.False(mover.IsMoving());
         Assert.True((mover.transform.position - new Vector3(2f, 5f, -10f)).magnitude < 0.02f);
+
+        // a second move waits out its delay again before it moves
+        mover.StartMoving(ball, to, 2f, () => stopped = true);
+        Host.RunFrames(30);
+        Assert.Equal(new Vector3(8f, 4f, -10f), mover.transform.position);
+        Assert.True(mover.IsMoving());
     }
 
     [Fact]
