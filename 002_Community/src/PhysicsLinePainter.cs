@@ -157,6 +157,7 @@ public class PhysicsLinePainter : MonoBehaviour
 
             if (tempLine != null)
             {
+                Destroy(tempLine.material);
                 Destroy(tempLine.gameObject);
                 tempLine = null;
             }
@@ -272,6 +273,7 @@ public class PhysicsLinePainter : MonoBehaviour
 			return;
 
 		if (tempLine != null) {
+			Destroy(tempLine.material);
 			Destroy(tempLine.gameObject);
 			tempLine = null;
 		}
@@ -367,7 +369,7 @@ public class PhysicsLinePainter : MonoBehaviour
 			totalConsumedInk += consumedInk;
 		}
 
-		if (LimitedInk > 0 && totalConsumedInk > LimitedInk) {
+		if (updateInk && LimitedInk > 0 && totalConsumedInk > LimitedInk) {
 			EndPainting ();
 		}
 	}
@@ -402,7 +404,8 @@ public class PhysicsLinePainter : MonoBehaviour
 
         if (!autoWakeup)
         {
-            Destroy(line);
+            Destroy(line.material);
+            Destroy(line.gameObject);
         }
 
         Color color = InkColorManager.Instance.LineColor;

@@ -119,6 +119,28 @@ public class LevelTests : IDisposable
         Assert.Single(GameObject.FindGameObjectsWithTag("Line"));
     }
 
+    // Past display level 20 the hint is drawn as dots; a stroke the ink limit ends across them becomes the hint line.
+    [Fact]
+    public void AStrokeTheInkLimitEndsAcrossAShownHintIsReplacedByTheHintLine()
+    {
+        BootLevel(30, 200);
+        Host.Click("HintButton");
+        Host.RunFrames(5);
+        Assert.Null(Host.Send("HintRemindDialog", "OnCostButtonClick", null));
+        Host.RunFrames(30);
+        Object.FindObjectOfType<PhysicsLinePainter>().LimitedInk = 30;
+        Host.Touch(TouchPhase.Began, 390, 760);
+        Host.RunFrames(2);
+        Host.Touch(TouchPhase.Moved, 390, 960);
+        Host.RunFrames(2);
+        Host.Touch(TouchPhase.Moved, 390, 1160);
+        Host.RunFrames(2);
+        Host.Touch(TouchPhase.Ended, 390, 1160);
+        Host.RunFrames(5);
+        Assert.Null(GameObject.Find("SensitiveZone"));
+        Assert.True(GameObject.FindGameObjectsWithTag("Line").Single().GetComponentsInChildren<BoxCollider2D>().Length > 10);
+    }
+
     [Fact]
     public void ReachingTheTargetWinsTheLevelWithItsStarsAndOpensTheWinPage()
     {
