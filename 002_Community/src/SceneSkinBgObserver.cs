@@ -3,6 +3,7 @@ using UnityEngine;
 public class SceneSkinBgObserver : MonoBehaviour
 {
     SpriteRenderer spriteRenderer;
+    GameObject themedBg;
 
     void Start()
     {
@@ -29,7 +30,12 @@ public class SceneSkinBgObserver : MonoBehaviour
             if (SceneSkinManager.Instance.CurrentSkinType == SceneSkinType.Sky ||
                 SceneSkinManager.Instance.CurrentSkinType == SceneSkinType.Candy)
             {
+                if (themedBg != null)
+                {
+                    Destroy(themedBg);
+                }
                 SpriteRenderer go = (UnityEngine.GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Background"), gameObject.transform)).GetComponent<SpriteRenderer>();
+                themedBg = go.gameObject;
                 go.sortingOrder = 10;
                 go.drawMode = SpriteDrawMode.Sliced;
                 float balanceRate;
@@ -47,7 +53,7 @@ public class SceneSkinBgObserver : MonoBehaviour
             }
             else if(SceneSkinType.Default == SceneSkinManager.Instance.CurrentSkinType)
             {
-                GameObject bg = GameObject.Find("Background(Clone)/Background(Clone)");
+                GameObject bg = themedBg;
                 if(bg) {
                     bg.SetActive(false);
                 }
