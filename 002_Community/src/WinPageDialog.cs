@@ -1285,6 +1285,10 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         if (!isClickVideoBtn && !isRewarded && mCurGiftType != GiftType.Ball && mCurGiftType != GiftType.EffectBall)
         {
             UpdateVideoStat(true);
+            if (videoBtnAnim != null)
+            {
+                videoBtnAnim.Kill();
+            }
             PlayVideoButtonAnim(watchVideoBtn);
         }
     }

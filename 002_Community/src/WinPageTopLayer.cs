@@ -69,10 +69,7 @@ public class WinPageTopLayer : MonoBehaviour
 
     void OnDestroy()
     {
-        // Listeners are removed here only when Show was given a null upgrade item.
-        if (_upgradeItem == null) {
-            UnRegisterAdsCallbackEvents();
-        }
+        UnRegisterAdsCallbackEvents();
     }
 
 
@@ -81,6 +78,7 @@ public class WinPageTopLayer : MonoBehaviour
         mCurGiftType = giftType;
         mSelectBallType = selectBallType;
         _upgradeItem = upgradeItem;
+        isClickVideoBtn = false;
 
         // If this is the object's first activation, activating it runs Awake and Init before
         // returning, so the hidden start state is in place before content and animation are set

@@ -173,8 +173,12 @@ public class WinPageTests : System.IDisposable
     {
         string data = ShowPage(true, 2, level: 30);
         Assert.False(Shown("LeaderBoardItem(Clone)"));
+        var moreButton = GameObject.Find("moreSolutionButton").GetComponent<RectTransform>();
+        float moreButtonY = moreButton.anchoredPosition.y;
         Assert.Null(Host.Send("WinPageDialog", "OnUploadVideoClicked", null));
-        Host.RunFrames(60);
+        Host.RunFrames(110);
+        Assert.Equal(moreButtonY + GameObject.Find("shareContainer").GetComponent<RectTransform>().sizeDelta.y + 40,
+            moreButton.anchoredPosition.y, 1);
 
         ShowPage(true, 2, level: 30, data: data);
         Assert.Equal("1", Text("rankText"));
