@@ -11,6 +11,15 @@ public class DrawDistanceLine : MonoBehaviour
         joint = GetComponent<DistanceJoint2D>();
     }
 
+    void OnDestroy()
+    {
+        if (lineRenderer != null)
+        {
+            Destroy(lineRenderer.material);
+            Destroy(lineRenderer.gameObject);
+        }
+    }
+
     void Update()
     {
         if (joint.distance > 0.005f && joint.connectedBody != null)

@@ -53,6 +53,7 @@ public class TargetStar : MonoBehaviour
             // The star uses the same timing as the coin pickup: it rises over 1s and fades between
             // 0.4s and 0.8s, on unscaled time.
             coinSeq.SetUpdate(true);
+            coinSeq.OnComplete(delegate { Destroy(canvas.gameObject); });
 
             gameObject.SetActive(false);
         }else
