@@ -675,7 +675,8 @@ public class ChallengeController : BasePageController
         base.Update();
         if (Input.GetMouseButtonDown(0))
         {
-            isTapped = true;
+            // A tap while time stands still (a dialog is open) is not for the ball.
+            isTapped = Time.timeScale > 0;
         }
     }
 

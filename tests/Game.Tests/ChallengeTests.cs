@@ -75,6 +75,14 @@ public class ChallengeTests
         Assert.Equal("Warm Up", Text("titleText"));
         Assert.Equal(3f, GameObject.Find("Target(Clone)").transform.position.x);
 
+        // A tap on the pause dialog does not launch the ball once the game resumes.
+        Assert.Null(Host.Click("pauseButton"));
+        Host.Touch(TouchPhase.Began, 540, 960);
+        Host.Touch(TouchPhase.Ended, 540, 960);
+        Assert.Null(Host.Send("PauseDialog", "OnResumeClicked", null));
+        Host.RunFrames(30);
+        Assert.Equal(Vector2.zero, ChallengeBall.Instance.MyRigidBody.velocity);
+
         Host.Touch(TouchPhase.Began, 540, 960);
         Host.Touch(TouchPhase.Ended, 540, 960);
         Assert.Equal(new Vector2(3.5f, 10f), ChallengeBall.Instance.MyRigidBody.velocity);
