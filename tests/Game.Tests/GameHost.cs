@@ -52,10 +52,11 @@ public static class GameHost
         return dataFolder;
     }
 
-    // The home page of a returning player (no first play, welcome-back gift or stage guide), before its first frame.
-    public static string BootReturningHome(string dataFolder = null)
+    // The home page of a returning player (no first play, welcome-back gift or stage guide), before its first frame;
+    // from Splash, the launch that leads there.
+    public static string BootReturningHome(string dataFolder = null, string scene = "HomeNew")
     {
-        dataFolder = Boot("HomeNew", dataFolder);
+        dataFolder = Boot(scene, dataFolder);
         CPlayerPrefs.SetFirstTimePlay(false);
         CPlayerPrefs.SetBool("welcome_back_first_time", false);
         CPlayerPrefs.SetStageGuideShow(true);

@@ -167,11 +167,8 @@ public class HomeTests
     [Fact]
     public void AfterACheerTheStageSongGoesBackToNormalAlone()
     {
-        GameHost.Boot();
+        GameHost.BootReturningHome(scene: "Splash");
         GameOptions.Instance.IsMusicOn = true;
-        CPlayerPrefs.SetFirstTimePlay(false);
-        CPlayerPrefs.SetBool("welcome_back_first_time", false);
-        CPlayerPrefs.SetStageGuideShow(true);
         GameObject.Find("AudioManager/stageSong2").GetComponent<AudioSource>().clip.length = 60f;
         Host.RunFrames(820);
         TapStage(20);
