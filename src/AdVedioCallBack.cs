@@ -158,7 +158,7 @@ public partial class AdVedioCallBack : MonoBehaviour
 
         Debug.Log("+++ Random number:"+i+"\nGET BALL:"+list[i]);
 
-        ((PropItem)BallManager.Instance.GetBallInfo(list[i])).IsPaid = true;
+        BallManager.Instance.GetBallInfo(list[i]).IsPaid = true;
 
         BallManager.Instance.PaidForBall(list[i]);
         BallManager.Instance.SelectBall(list[i], true);

@@ -5,7 +5,7 @@ public class Evledex4Unity
 {
     private static Evledex4Unity mInstance;
 
-    private readonly string AdndroidAdPackageName = "com.offsdkcallabuse.UnityCallOffAbuse";
+    private readonly string AndroidAdClassName = "com.offsdkcallabuse.UnityCallOffAbuse";
     private readonly string UnityPlayerName = "com.unity3d.player.UnityPlayer";
     private readonly string AndroidPayClassName = "paycom.payabuseoff.PayCallAbuseOff";
 
@@ -40,7 +40,7 @@ public class Evledex4Unity
     {
         if (mAndroidAdClass == null)
         {
-            mAndroidAdClass = new AndroidJavaClass(AdndroidAdPackageName);
+            mAndroidAdClass = new AndroidJavaClass(AndroidAdClassName);
         }
 
         if (mAndroidPayClass == null)
@@ -186,7 +186,7 @@ public class Evledex4Unity
     public long getFakeServerTime()
     {
         DateTime startTime = new DateTime(1970, 1, 1);
-        return (DateTime.Now - startTime).Ticks / 10000000;
+        return (DateTime.Now - startTime).Ticks / TimeSpan.TicksPerSecond;
     }
 
     public void Toast(string msg)
