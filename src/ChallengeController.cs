@@ -101,7 +101,7 @@ public class ChallengeController : BasePageController
     /// </summary>
     private int currentStage = 0;
 
-    private int prefectContinuousCount = 0;
+    private int perfectContinuousCount = 0;
 
     private void Start()
     {
@@ -220,11 +220,11 @@ public class ChallengeController : BasePageController
         _isFreeze = false;
         if (!isRevive)
         {
-            PerformOtherActoins();
+            PerformOtherActions();
         }
     }
 
-    private void PerformOtherActoins()
+    private void PerformOtherActions()
     {
         if (!AppInterstialAd.isAdLoaded(AD_POSITION.GAMING_PAGE))
         {
@@ -362,7 +362,7 @@ public class ChallengeController : BasePageController
         }
     }
 
-    private void UpdateScore(int addS, bool updatePrefect = true)
+    private void UpdateScore(int addedScore, bool updatePerfect = true)
     {
         if (null != hud.scoreText && null != hud.scoreAdditionText && null != hud.scoreStatusText)
         {
@@ -378,32 +378,32 @@ public class ChallengeController : BasePageController
                 seq.Append(hud.scoreText.transform.DOScale(1.4f, 0.1f).OnComplete(() =>
                 {
                     hud.scoreText.text = score.ToString();
-                    hud.scoreAdditionText.text = "+" + addS;
+                    hud.scoreAdditionText.text = "+" + addedScore;
                 }));
 
                 seq.Append(hud.scoreText.transform.DOScale(1.0f, 0.1f).OnComplete(() =>
                 {
 
-                    if (addS > 0 & updatePrefect)
+                    if (addedScore > 0 & updatePerfect)
                     {
-                        if (addS >= ConstantKey.NUM_THREE)
+                        if (addedScore >= ConstantKey.NUM_THREE)
                         {
-                            prefectContinuousCount++;
-                            if (prefectContinuousCount > 1)
+                            perfectContinuousCount++;
+                            if (perfectContinuousCount > 1)
                             {
-                                hud.scoreStatusText.text = string.Format("Perfect x {0}", prefectContinuousCount);
+                                hud.scoreStatusText.text = string.Format("Perfect x {0}", perfectContinuousCount);
                             }
                             else
                             {
                                 hud.scoreStatusText.text = "Perfect";
                             }
 
-                            if (prefectContinuousCount == ConstantKey.NUM_THREE)
+                            if (perfectContinuousCount == ConstantKey.NUM_THREE)
                             {
                                 SetBallOnFire();
                             }
 
-                            if (prefectContinuousCount >= ConstantKey.NUM_THREE)
+                            if (perfectContinuousCount >= ConstantKey.NUM_THREE)
                             {
                                 PlatformUtils.performHapticFeedback();
                             }
@@ -411,13 +411,13 @@ public class ChallengeController : BasePageController
                         else
                         {
                             hud.scoreStatusText.text = string.Empty;
-                            prefectContinuousCount = 0;
+                            perfectContinuousCount = 0;
                             ResetBallEffect();
                         }
                     }
                 }));
 
-                if (addS > 0)
+                if (addedScore > 0)
                 {
 
                     seq.Join(hud.scoreAdditionText.transform.DOMoveY(scorePos.y + 1.2f, 0.2f));
@@ -451,7 +451,7 @@ public class ChallengeController : BasePageController
                 score = 2;
                 break;
             case Obstacle.Part.PolePoint:
-                score = 3 + prefectContinuousCount * 3;
+                score = 3 + perfectContinuousCount * 3;
                 break;
         }
 
@@ -661,10 +661,10 @@ public class ChallengeController : BasePageController
 
     private void TryAddBlock()
     {
-        var neoGroundObjs = blockSpawner.Spawn(Reg.CurrentStageDifficulties[0], spawner.InLeft);
-        if (!CollectionHelper.IsNullOrEmpty(neoGroundObjs))
+        var newBlocks = blockSpawner.Spawn(Reg.CurrentStageDifficulties[0], spawner.InLeft);
+        if (!CollectionHelper.IsNullOrEmpty(newBlocks))
         {
-            blockObjects.AddRange(neoGroundObjs);
+            blockObjects.AddRange(newBlocks);
         }
     }
 
@@ -760,7 +760,7 @@ public class ChallengeController : BasePageController
 
                 if (isNeedSetPosition)
                 {
-                    float tempTime = 0;
+                    float trailTime = 0;
                     TrailRenderer trailRenderer = null;
                     foreach (Transform current in ball.transform)
                     {
@@ -778,7 +778,7 @@ public class ChallengeController : BasePageController
                                 break;
                             }
 
-                            tempTime = trailRenderer.time;
+                            trailTime = trailRenderer.time;
                             trailRenderer.time = 0;
                             break;
                         }
@@ -792,7 +792,7 @@ public class ChallengeController : BasePageController
                         {
                             if (trailRenderer != null)
                             {
-                                trailRenderer.time = tempTime;
+                                trailRenderer.time = trailTime;
                             }
                         }, this);
                     }
