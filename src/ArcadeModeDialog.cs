@@ -14,7 +14,7 @@ public class ArcadeModeDialogContext : DialogContext
 {
 	public string ChallengeName;
 	public int Stage;
-	public bool IngoreTimeScale;
+	public bool IgnoreTimeScale;
     public ArcadeModeDialogContext(ArcadeModeType type, string from = null) : base(from)
     {
 		Type = type;
@@ -31,13 +31,13 @@ public class ArcadeModeDialog : Dialog<ArcadeModeDialogContext>
 	[SerializeField] private Image image;
 	[SerializeField] private Text title;
 	private Sequence tweener;
-	private bool ingoreTimeScale;
+	private bool ignoreTimeScale;
 	
 	public override void Show()
 	{
 		base.Show ();
 
-		ingoreTimeScale = dialogContext.IngoreTimeScale;
+		ignoreTimeScale = dialogContext.IgnoreTimeScale;
 
 		Vector3 scale = dialogContainer.localScale;
 		scale.y = 0.6f;
@@ -112,13 +112,13 @@ public class ArcadeModeDialog : Dialog<ArcadeModeDialogContext>
 		)
 		.SetUpdate(true);
 
-		if(!ingoreTimeScale)
+		if(!ignoreTimeScale)
 			Time.timeScale = 0f;
 	}
 	
 	void OnDestroy()
 	{
-		if(!ingoreTimeScale)
+		if(!ignoreTimeScale)
 			Time.timeScale = 1f;
 
 	}
@@ -129,7 +129,7 @@ public class ArcadeModeDialog : Dialog<ArcadeModeDialogContext>
 		this.tweener = null;
 		base.Close();
 
-		if(!ingoreTimeScale)
+		if(!ignoreTimeScale)
 			Time.timeScale = 1f;
 
 		Reg.EventDispatcher.DispatchEvent ("close_arcade_dialog");

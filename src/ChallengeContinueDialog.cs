@@ -32,7 +32,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
 
     private const float MaxCountDownTime = 8.0f;
     private float countDownTime = MaxCountDownTime;
-    private bool isCancled;
+    private bool isCancelled;
 
     private bool isClickVideoBtn;
     private bool shownWatchADLoading;
@@ -52,7 +52,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
     }
 
     void Update() {
-        if (isCancled) {
+        if (isCancelled) {
             return;
         }
 
@@ -78,7 +78,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
 
             PlayShowAnimation();
 
-            isCancled = false;
+            isCancelled = false;
         }
     }
 
@@ -136,13 +136,13 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
             Reg.EventDispatcher.DispatchEvent("restart_game"); 
             PlatformUtils.ReportEvent(Tag, "use_coin", GameRecord.GetLevelName(ChallengeInfos.Instance.currentLevelOrder));
         }else {
-            isCancled = true;
+            isCancelled = true;
             DialogUtil.ShowDialog("ShopDialog");
         }
     }
 
     public void OnShopDialogClosed(AppEvent eve) {
-        isCancled = false;
+        isCancelled = false;
         if (countDownTime < MaxCountDownTime) {
             countDownTime = MaxCountDownTime;
         }
@@ -162,7 +162,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
         isClickVideoBtn = true;
         SoundHelper.Button();
         VideoController.Instance.TryLookVideo(ChallengeInfos.Instance.GetCurrentChapterId() < 2 ? AppHintRewardAd.ChallengeContinue : AppHintRewardAd.ChallengeContinue2);
-        isCancled = true;
+        isCancelled = true;
 
         PlatformUtils.ReportRealTimeEvent(Tag, "click_video_btn", string.Empty);
 		PlatformUtils.ReportEvent(Tag, "ad_click", "1");
@@ -172,7 +172,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
         tweener.Kill();
         tweener = null;
         StopVideoButtonAnim(watchVideoBtn);
-        isCancled = true;
+        isCancelled = true;
         base.Close();
     }
 
@@ -184,7 +184,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
             Close();
             Reg.EventDispatcher.DispatchEvent("restart_game"); 
         } else {
-            isCancled = false;
+            isCancelled = false;
             watchVideoBtn.interactable = false;
         }
         PlatformUtils.ReportEvent(Tag, "use_video", GameRecord.GetLevelName(ChallengeInfos.Instance.currentLevelOrder));
