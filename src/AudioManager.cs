@@ -8,7 +8,7 @@ public class AudioManager : MonoSingleton<AudioManager> {
     [SerializeField]
     private AudioSource soundEffect;
     private AudioClip latestClip;
-    private AudioClip clipLasttime;
+    private AudioClip spinClip;
 
     [SerializeField]
     private AudioSource bgmAudioSource;
@@ -39,12 +39,12 @@ public class AudioManager : MonoSingleton<AudioManager> {
         AudioClip clip = null;
         if ("Sound/Spin".Equals(path))
         {
-            if (clipLasttime == null)
+            if (spinClip == null)
             {
-                clipLasttime = Resources.Load<AudioClip>(path);
+                spinClip = Resources.Load<AudioClip>(path);
             }
 
-            clip = clipLasttime;
+            clip = spinClip;
         } else
         {
             clip = Resources.Load<AudioClip>(path);

@@ -13,9 +13,9 @@ public class BalanceManager
 
     public static int StarCount { get; private set; }
 
-    public static void AddStars(int num)
+    public static void AddStars(int stars)
     {
-        StarCount += num;
+        StarCount += stars;
         PlayerPrefs.SetInt("balance_star_count", StarCount);
         PlayerPrefs.Save();
     }

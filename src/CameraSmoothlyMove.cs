@@ -44,7 +44,7 @@ public class CameraSmoothlyMove : MonoBehaviour
 
         SetPosition(markerPosition);
 
-        if (IsPositonEquals(toPosition))
+        if (IsPositionEquals(toPosition))
         {
             StopMoving();
         }
@@ -97,13 +97,13 @@ public class CameraSmoothlyMove : MonoBehaviour
 
     private void SetPosition(Vector3 markerPosition)
     {
-        var deltaPlane = transform.position;
-        deltaPlane.x = markerPosition.x;
-        deltaPlane.y = markerPosition.y;
-        transform.position = deltaPlane;
+        var position = transform.position;
+        position.x = markerPosition.x;
+        position.y = markerPosition.y;
+        transform.position = position;
     }
 
-    private bool IsPositonEquals(Vector3 targetPosition)
+    private bool IsPositionEquals(Vector3 targetPosition)
     {
         var sub = transform.position - targetPosition;
 
