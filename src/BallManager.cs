@@ -340,9 +340,7 @@ public class BallManager  {
         }
         if (prefab != null)
         {
-            GameObject obj = GameObject.Instantiate(prefab, transform);
-
-            return obj;
+            return GameObject.Instantiate(prefab, transform);
         }
         return null;
     }
@@ -365,8 +363,7 @@ public class BallManager  {
             default: return null;
         }
 
-        ParticleSystem pasicle = Resources.Load<GameObject>(path).GetComponent<ParticleSystem>();
-        return pasicle;
+        return Resources.Load<GameObject>(path).GetComponent<ParticleSystem>();
     }
 
     /// <summary>
