@@ -276,18 +276,18 @@ public class ChallengeInfos {
     }
 
     public int GetPlayingChapter(int challengeId) {
-        int room = progress.GetCurrentPassedLevel(challengeId);
+        int passedLevel = progress.GetCurrentPassedLevel(challengeId);
         var config = GetChallengeConfig(challengeId);
         // Without a config, a chapter size of 5 is assumed.
         int size = config == null ? 5 : config.levelCountPerChapter;
-        int currentRoom = room + 1;
+        int playingLevel = passedLevel + 1;
         // Targets the next level to play, except when everything is passed; e.g. 7 passed at 5 per
-        // chapter gives room 8, chapter 2, and 20 of 20 passed gives room 20, chapter 4.
-        if (config != null && room == config.GetLevelCount()) {
-            currentRoom = room;
+        // chapter gives level 8, chapter 2, and 20 of 20 passed gives level 20, chapter 4.
+        if (config != null && passedLevel == config.GetLevelCount()) {
+            playingLevel = passedLevel;
         }
 
-        return (currentRoom - 1) / size + 1;
+        return (playingLevel - 1) / size + 1;
     }
 
     public bool IsEverChallengeFinished(int challengeId) {
