@@ -19,14 +19,14 @@ public class CoinSetter : MonoBehaviour
     {
         get
         {
-            return cointransforms;
+            return coinTransforms;
         }
     }
     public static bool isPositionRight = false;
     private float countDownTime;
     private float lastTime;
     private string pageName;
-    private static List<Transform> cointransforms = new List<Transform>();
+    private static List<Transform> coinTransforms = new List<Transform>();
     void Awake()
     {
         text = GetComponent<Text>();
@@ -80,7 +80,7 @@ public class CoinSetter : MonoBehaviour
             float current = GetCurrentDisplayCount();
             int diff = (int) (t / countDownTime * (GameRecord.CoinsVolume - current));
             countDownTime -= t;
-            int next = (int) ((float) (current + diff));
+            int next = (int) (current + diff);
             if (countDownTime <= 0)
             {
                 next = (int) GameRecord.CoinsVolume;
