@@ -59,10 +59,10 @@ public class ChapterListController : BasePageController {
         SlideIn();
 
         CoinSetter.isPositionRight = true;
-        ShowWelcomDialog();
+        ShowWelcomeDialog();
     }
 
-    private void ShowWelcomDialog()
+    private void ShowWelcomeDialog()
     {
         if (!Reg.mIsLogin)
         {

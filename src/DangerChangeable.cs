@@ -5,16 +5,16 @@ public class DangerChangeable : MonoBehaviour
     private float time;
     private bool isDanger;
 
-    private Color color1 = new Color();
-    private Color color2 = new Color();
+    private Color dangerColor = new Color();
+    private Color groundColor = new Color();
 
     [SerializeField]
     private float interval = 2f;
 
     void Start()
     {
-        ColorUtility.TryParseHtmlString("#E24C4C", out color1);
-        ColorUtility.TryParseHtmlString("#89C4BB", out color2);
+        ColorUtility.TryParseHtmlString("#E24C4C", out dangerColor);
+        ColorUtility.TryParseHtmlString("#89C4BB", out groundColor);
     }
 
     // Update is called once per frame
@@ -36,12 +36,12 @@ public class DangerChangeable : MonoBehaviour
         var render = GetComponent<SpriteRenderer>();
         if (isDanger)
         {
-            render.color = color1;
+            render.color = dangerColor;
             gameObject.tag = "Danger";
         }
         else
         {
-            render.color = color2;
+            render.color = groundColor;
             gameObject.tag = "Ground";
         }
     }

@@ -133,12 +133,12 @@ public class FloatPigDialog : Dialog<FloatPigDialogContext>
 
     private int GetRewardIndex()
     {
-        var num = UnityEngine.Random.Range(0, 100);
-        if (num < 10)
+        var roll = UnityEngine.Random.Range(0, 100);
+        if (roll < 10)
         {
             rewardIndex = 2;
         }
-        else if (num < 55)
+        else if (roll < 55)
         {
             rewardIndex = 1;
         }
