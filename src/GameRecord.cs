@@ -420,8 +420,8 @@ public class GameRecord
             Debug.LogError(chapter + " is empty, no level in this chapter");
         }
 
-        var vaildUnlockCondition = ChapterInfos.Where(g => g.LevelCount * 3 < g.UnlockNextChapterStarNum).Select(y => y.Name).ToList();
-        foreach (var name in vaildUnlockCondition)
+        var invalidUnlockChapters = ChapterInfos.Where(g => g.LevelCount * 3 < g.UnlockNextChapterStarNum).Select(y => y.Name).ToList();
+        foreach (var name in invalidUnlockChapters)
         {
             Debug.LogError(name + " vaild unlock_next_condition");
         }
@@ -787,20 +787,19 @@ public class GameRecord
     {
         var chapter = GetChapterByLevel(Math.Min(order, LevelOrder.Count));
         int chapterId = chapter.id;
-        int rewardCoins = BASIC_COINS_REWARDED + ((chapterId - 1) * MORE_COINS_REWARDED_EVERY_CHAPTER);
-        return rewardCoins;
+        return BASIC_COINS_REWARDED + ((chapterId - 1) * MORE_COINS_REWARDED_EVERY_CHAPTER);
     }
 
     public static int GetRewardCoins(int currentStars)
     {
-        int basicLevelReardCoins = 0;
+        int basicLevelRewardCoins = 0;
         if (SceneNavigator.mIsChallenge)
         {
-            basicLevelReardCoins = 160;
+            basicLevelRewardCoins = 160;
         }
         else
         {
-            basicLevelReardCoins = GetBasicLevelRewardCoins(CurrentLevel);
+            basicLevelRewardCoins = GetBasicLevelRewardCoins(CurrentLevel);
         }
 
         // 关卡历史最高星星
@@ -810,7 +809,7 @@ public class GameRecord
         int curRewardPercent = PercentRewardForStars[currentStars] - PercentRewardForStars[levelStar];
 
         // 该局真实的奖励金币数
-        var coins = basicLevelReardCoins * curRewardPercent / 100;
+        var coins = basicLevelRewardCoins * curRewardPercent / 100;
         return coins <= 0 ? 0 : coins;
     }
 
