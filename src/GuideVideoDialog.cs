@@ -29,7 +29,7 @@ public class GuideVideoDialog : Dialog
     void Start()
     {
         // The third argument is the depth buffer size in bits.
-        videoPlayer.targetTexture = new RenderTexture((int)Screen.width, (int)Screen.height, 16);
+        videoPlayer.targetTexture = new RenderTexture(Screen.width, Screen.height, 16);
         videoPlayer.GetComponent<RawImage>().texture = videoPlayer.targetTexture;
 
         videoPlayer.prepareCompleted += OnVideoPrepared;

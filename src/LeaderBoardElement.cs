@@ -53,7 +53,7 @@ public class LeaderBoardElement : MonoBehaviour
 	{
 		info = leaderBoardCellInfo;
 		rankText.text = info.Rank.ToString();
-		nameText.text = ((object)info.Name).ToString();
+		nameText.text = info.Name.ToString();
         inkText.text = info.LikeCount.ToString();
         // Only the rank 1 row shows the crown.
         crownImage.gameObject.SetActive(info.Rank == 1);
@@ -92,7 +92,7 @@ public class LeaderBoardElement : MonoBehaviour
 		icon.gameObject.SetActive(true);
 		// The path is built from the hash of ImgUrl, so within a run the same URL always maps to
 		// the same file and cache key.
-		string url = ImageUtil.GetImageCachePath(((object)info.ImgUrl).GetHashCode().ToString());
+		string url = ImageUtil.GetImageCachePath(info.ImgUrl.GetHashCode().ToString());
 		Texture2D texture = ImageCache.Instance.GetCachedImage(url);
 		if(texture != null)
 		{

@@ -126,7 +126,7 @@ public class LevelListController : BasePageController
         // Create Containers to hold level Records.
         int levelRecordCount = levelInfos.Count;
         for (int i = 0;i < levelRecordCount;i++){
-            LevelElementContainer cell = (LevelElementContainer)Instantiate(containerPrefab, scrollContent);
+            LevelElementContainer cell = Instantiate(containerPrefab, scrollContent);
             cell.transform.SetParent(scrollContent);
             cellContainers.Add(cell);
         }
@@ -482,7 +482,7 @@ public class LevelListController : BasePageController
         }
         else
         {
-            return (LevelElement)Instantiate(levelElementPrefab, container.transform);
+            return Instantiate(levelElementPrefab, container.transform);
         }
     }
 
