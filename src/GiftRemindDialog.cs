@@ -154,9 +154,9 @@ public class GiftRemindDialog : Dialog<GiftRemindDialogContext>
 		{
 			image.sprite = Resources.Load<Sprite>("Images/ic_small_no_ad");
 
-			RectTransform test1 = image.gameObject.GetComponent<RectTransform>();
+			RectTransform imageRect = image.gameObject.GetComponent<RectTransform>();
 			// The no-ad icon gets a fixed size of 160 by 120 instead of the size set on the image.
-			test1.sizeDelta = new Vector2(160.0f, 120.0f);
+			imageRect.sizeDelta = new Vector2(160.0f, 120.0f);
 
 			remindText.text = "You've got AD free time";
 			messageText.text = "Limit: 5 mins";

@@ -30,8 +30,8 @@ public class GravityZone : MonoBehaviour
 
     private void OnWakeUp(AppEvent<float> appEvent)
     {
-        var bgy = appEvent.data;
-        if (bgy * gravityScale > 0)
+        var ballGravityScale = appEvent.data;
+        if (ballGravityScale * gravityScale > 0)
         {
             bgRenderer.sprite = bgSprite[1];
             flagRenderer.sprite = gravityScale > 0 ? bottomSprite[1] : topSprite[1];

@@ -91,15 +91,15 @@ public class HeartCountSetter : MonoBehaviour
         long maxHeart = StickUpgradeManager.Instance.GetStageUpgradeHearts(stage + 1);
         long totalHeart = maxHeart - minHeart;
 
-        float p1Heart = GameRecord.HeartCount - minHeart;
+        float heartsIntoStage = GameRecord.HeartCount - minHeart;
 
-        Vector2 v = progressFillRectTransform.sizeDelta;
+        Vector2 fillSize = progressFillRectTransform.sizeDelta;
         
         // Dividing by the larger of the two caps the ratio at 1 once hearts pass the next
         // threshold. Example: thresholds of 100 and 300, 200 hearts and a maxSize of 220 give 20 +
         // 100 / 200 * 200 = 120.
-        v.x =PROGRESS_START_AT + p1Heart / System.Math.Max(totalHeart, p1Heart) * (maxSize - PROGRESS_START_AT);
+        fillSize.x =PROGRESS_START_AT + heartsIntoStage / System.Math.Max(totalHeart, heartsIntoStage) * (maxSize - PROGRESS_START_AT);
         
-        progressFillRectTransform.sizeDelta = v;
+        progressFillRectTransform.sizeDelta = fillSize;
     }
 }

@@ -59,8 +59,8 @@ public class InfiniteChallengeClearDialog : Dialog<InfiniteChallengeClearDialogC
     public override void Show() {
         base.Show();
         isShowReviveFirstTime = ShowFreeReviveAtFirstTime();
-        bool isHintLoad2 = AppHintRewardAd.ChallengeContinue2.IsLoadedWhenShow();
-        UpdateVideoStat(isShowReviveFirstTime || isHintLoad2);
+        bool isAdLoaded = AppHintRewardAd.ChallengeContinue2.IsLoadedWhenShow();
+        UpdateVideoStat(isShowReviveFirstTime || isAdLoaded);
 
         highScoreTxt.text = string.Format("{0}",dialogContext.BestScore);
         scoreTxt.text = string.Format("{0}",dialogContext.Score);

@@ -166,14 +166,14 @@ public class InkBottlesShopDialog : Dialog {
 
     void UpdateTitlePos()
     {
-        float value = scrollRect.content.anchoredPosition.y;
-        float yPos = value - ThemeContainerRectTransform.rect.height / 2 - 12;
+        float contentY = scrollRect.content.anchoredPosition.y;
+        float yPos = contentY - ThemeContainerRectTransform.rect.height / 2 - 12;
         ThemeContainerRectTransform.anchoredPosition = new Vector2(0, yPos);
         
-        yPos = value - ballTitleRectTransform.rect.height / 2 - 800;
+        yPos = contentY - ballTitleRectTransform.rect.height / 2 - 800;
         ballTitleRectTransform.anchoredPosition = new Vector2(0, yPos);
 
-        yPos = value - colorTitleRectTransform.rect.height - 380 - 880 - colorTitleTopMargin;
+        yPos = contentY - colorTitleRectTransform.rect.height - 380 - 880 - colorTitleTopMargin;
         colorTitleRectTransform.anchoredPosition = new Vector2(0, yPos);
     }
 

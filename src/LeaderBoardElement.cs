@@ -92,8 +92,8 @@ public class LeaderBoardElement : MonoBehaviour
 		icon.gameObject.SetActive(true);
 		// The path is built from the hash of ImgUrl, so within a run the same URL always maps to
 		// the same file and cache key.
-		string url = ImageUtil.GetImageCachePath(info.ImgUrl.GetHashCode().ToString());
-		Texture2D texture = ImageCache.Instance.GetCachedImage(url);
+		string cachePath = ImageUtil.GetImageCachePath(info.ImgUrl.GetHashCode().ToString());
+		Texture2D texture = ImageCache.Instance.GetCachedImage(cachePath);
 		if(texture != null)
 		{
 			icon.texture = texture;
@@ -101,11 +101,11 @@ public class LeaderBoardElement : MonoBehaviour
 		}
 		// A file found on disk is loaded once and stored in ImageCache, so later rows with the
 		// same URL skip the file read.
-		if(File.Exists(url))
+		if(File.Exists(cachePath))
 		{
-			Texture2D _texture = ImageUtil.LoadImageFromFile(url);
-			icon.texture = _texture;
-			ImageCache.Instance.CacheImage(url, _texture);
+			Texture2D fileTexture = ImageUtil.LoadImageFromFile(cachePath);
+			icon.texture = fileTexture;
+			ImageCache.Instance.CacheImage(cachePath, fileTexture);
 			return;
 		}
 		// When neither the cache nor the disk has the image, the default portrait is shown;
