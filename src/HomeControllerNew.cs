@@ -94,7 +94,7 @@ public class HomeControllerNew : HomeController
         playLevel.text = string.Format("{0}", level);
         CoinSetter.isPositionRight = true;
 
-        OnHandelNotification();
+        OnHandleNotification();
 
         Reg.EventDispatcher.AddEventListener<AppEvent>("start_game", OnStartGame);
         Reg.EventDispatcher.AddEventListener<AppEvent>("stage_upgrade_dlg_closed", OnUpgradeClosed);
@@ -201,7 +201,7 @@ public class HomeControllerNew : HomeController
         stickmanUpgradeButton.SetContent(stickmanUpgradeItem, StageUpgradeButtonType.StickmanUpgrade);
     }
 
-    private void OnHandelNotification()
+    private void OnHandleNotification()
     {
         if (!Reg.isFromRewardNotify && PlatformUtils.IsFromRewardNotify())
         {
