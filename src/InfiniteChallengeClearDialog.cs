@@ -51,7 +51,7 @@ public class InfiniteChallengeClearDialog : Dialog<InfiniteChallengeClearDialogC
     private bool isCounting = false;
     private const float MaxCountDownTime = 4f;
     private string Tag = "continue";
-    private float countDownTime = 4f;
+    private float countDownTime = MaxCountDownTime;
 
     public InfiniteChallengeClearDialog() {
 
