@@ -432,7 +432,7 @@ public class LevelListControllerLimited : BasePageController
         }
         else
         {
-            return (LevelElementSmall)Instantiate(levelElementPrefab, container.transform);
+            return Instantiate(levelElementPrefab, container.transform);
         }
     }
 

@@ -96,8 +96,6 @@ public class MagnifyGlass : MonoBehaviour
 
     public Vector3 GetScreenPosition(Vector3 worldPos)
     {
-        Vector3 bp = Camera.main.WorldToScreenPoint(worldPos);
-
-        return bp;
+        return Camera.main.WorldToScreenPoint(worldPos);
     }
 }
