@@ -294,11 +294,10 @@ public class PhysicsLinePainter : MonoBehaviour
 			Vector3[] positions = new Vector3[line.positionCount];
 			line.GetPositions (positions);
 			for (int i = 0; i < positions.Length - 1; i++) {
-				int infecteLayer = 1 << LayerMask.NameToLayer ("SensitiveZone");
-				var hits = Physics2D.LinecastAll (positions [i], positions [i + 1], infecteLayer);
+				int sensitiveZoneMask = 1 << LayerMask.NameToLayer ("SensitiveZone");
+				var hits = Physics2D.LinecastAll (positions [i], positions [i + 1], sensitiveZoneMask);
 				if (!CollectionHelper.IsNullOrEmpty (hits)) {
-					int index = 0;
-					SensitiveZone zone = hits[index].collider.GetComponent<SensitiveZone> ();
+					SensitiveZone zone = hits[0].collider.GetComponent<SensitiveZone> ();
 					if (null != zone) {
 						UseHint (zone, false);
 						break;
@@ -351,7 +350,7 @@ public class PhysicsLinePainter : MonoBehaviour
 		float angle = Mathf.Abs(startPos.y - endPos.y) / Mathf.Abs(startPos.x - endPos.x);
 		if ((startPos.y < endPos.y && startPos.x > endPos.x) || (endPos.y < startPos.y && endPos.x > startPos.x))
 			angle *= -1;
-		angle = (180.0f / (float)System.Math.PI) * Mathf.Atan(angle);
+		angle = Mathf.Rad2Deg * Mathf.Atan(angle);
 
 		// apply rotation
 		col.transform.Rotate(0, 0, angle);
