@@ -1,7 +1,7 @@
 /*
  * Offers a timed continue: a ring drains over 8 seconds, and reaching zero, skipping or closing a
  * video all close this dialog and open WinPageDialog. Paying coins or finishing a rewarded video
- * sets ShowGameCenter true. The isCancled flag pauses the countdown: Style 1 starts paused, Style
+ * sets ShowGameCenter true. The isCountDownPaused flag pauses the countdown: Style 1 starts paused, Style
  * 0 pauses once a video is shown, and opening the shop pauses it until a shop_dialog_closed event
  * resumes it with a refilled timer. Hint-video and shop events arrive through Reg.EventDispatcher
  * and are unsubscribed only on destroy.
@@ -64,14 +64,14 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
     /// <summary>
     /// Remaining seconds; the ring shows this as a fraction of MaxCountDownTime.
     /// </summary>
-    private float countDownTime = 8f;
+    private float countDownTime = MaxCountDownTime;
     private const float MaxCountDownTime = 8f;
 
     private bool isRewarded = false;
     /// <summary>
     /// True while the countdown is paused; Update does nothing while it is set.
     /// </summary>
-    private bool isCancled = false;
+    private bool isCountDownPaused = false;
 
     private const int COST_COINS = 200;
     private Sequence sequence = null;
@@ -95,7 +95,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
         PlayShowAnimation();
 
         // Style 1 shows a static ring, and only OnShopDialogClosed can start its countdown.
-        isCancled = (dialogContext.Style == 1);
+        isCountDownPaused = (dialogContext.Style == 1);
 
         PlatformUtils.ReportRealTimeEvent("continue", "style_" + dialogContext.Style, "show");
     }
@@ -111,7 +111,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
 
     void Update()
     {
-        if (isCancled)
+        if (isCountDownPaused)
         {
             return;
         }
@@ -205,7 +205,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
     {
         // Setting the flag first stops Update from calling this again on later frames before the
         // object is gone.
-        isCancled = true;
+        isCountDownPaused = true;
         StopVideoButtonAnim(videoButton);
         Close();
         this.dialogContext.WinContext.ShowGameCenter = showGameCenter;
@@ -222,7 +222,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
             // close the dialog during playback.
             if (dialogContext.Style == 0)
             {
-                isCancled = true;
+                isCountDownPaused = true;
                 countDownImage.fillAmount = 0;
             }
             PlatformUtils.ReportRealTimeEvent("continue", "style_" + dialogContext.Style, "video_click");
@@ -256,7 +256,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
         }
         else
         {
-            isCancled = true;
+            isCountDownPaused = true;
             DialogUtil.ShowDialog("ShopDialog");
         }
     }
@@ -267,10 +267,10 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
     /// </summary>
     public void OnShopDialogClosed(AppEvent eve)
     {
-        isCancled = false;
-        if (countDownTime < 8)
+        isCountDownPaused = false;
+        if (countDownTime < MaxCountDownTime)
         {
-            countDownTime = 8;
+            countDownTime = MaxCountDownTime;
         }
     }
 
@@ -300,7 +300,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
     }
 
     /// <summary>
-    /// The reward flag decides the result; whichever branch runs, CloseAndContinue sets isCancled
+    /// The reward flag decides the result; whichever branch runs, CloseAndContinue sets isCountDownPaused
     /// again before the next Update.
     /// </summary>
     private void OnHintVideoClosed(AppEvent evt)
@@ -314,7 +314,7 @@ public class NewMoreSolutionDialog : Dialog<NewMoreSolutionDialogContext>
         }
         else
         {
-            isCancled = false;
+            isCountDownPaused = false;
             this.videoButton.interactable = false;
         }
 
