@@ -9,10 +9,10 @@ public class Portal : MonoBehaviour
     const float AttractionFactor = 20;
     const float VelocityFactor = 10;
     bool jump;
-    Rigidbody2D catchedRigidbody;
+    Rigidbody2D caughtRigidbody;
     float animTime = 0.67f;
 
-    public void SetJume(bool value)
+    public void SetJump(bool value)
     {
         jump = value;
     }
@@ -20,17 +20,17 @@ public class Portal : MonoBehaviour
     void FixedUpdate()
     {
         transform.Rotate(transform.forward * Time.unscaledDeltaTime * 270);
-        if (catchedRigidbody != null)
+        if (caughtRigidbody != null)
         {
-            Vector2 lastVelovity = catchedRigidbody.velocity;
+            Vector2 lastVelocity = caughtRigidbody.velocity;
 
-            Vector2 force = (Vector2)(transform.position - catchedRigidbody.gameObject.transform.position);
+            Vector2 force = (Vector2)(transform.position - caughtRigidbody.gameObject.transform.position);
             
 
             // pull the object towards the portal center and damp its velocity
-            Vector2 netForce = (force * AttractionFactor) - (lastVelovity * VelocityFactor);
+            Vector2 netForce = (force * AttractionFactor) - (lastVelocity * VelocityFactor);
 
-            catchedRigidbody.AddForce(netForce);
+            caughtRigidbody.AddForce(netForce);
         }
     }
 
@@ -49,7 +49,7 @@ public class Portal : MonoBehaviour
             Sequence mSequence = DOTween.Sequence();
             mSequence.Append(other.transform.DOScale(0, animTime).SetEase(Ease.InExpo));
 
-            catchedRigidbody = other.attachedRigidbody;
+            caughtRigidbody = other.attachedRigidbody;
             Reg.EventDispatcher.DispatchEventWith("game_over", true);
 
             foreach (Transform t in other.transform)

@@ -8,7 +8,7 @@ public class RotateAnimation : MonoBehaviour {
 
 	public float speed = -75f;
 	private float lastTime;
-	private bool isCancled = false;
+	private bool isCanceled = false;
 
 	// Use this for initialization
 	void Start () {
@@ -19,7 +19,7 @@ public class RotateAnimation : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
 	{
-		if (isCancled)
+		if (isCanceled)
 		{
 			return;
 		}
@@ -30,6 +30,6 @@ public class RotateAnimation : MonoBehaviour {
 
 	public void StopAnim()
 	{
-		isCancled = true;
+		isCanceled = true;
 	}
 }
