@@ -18,25 +18,25 @@ public class LevelSceneMaskAnim : MonoBehaviour
 	{
 		// Names are tried in this order and the first match wins; if none is found, no mask is
 		// spawned.
-		Transform stick = levelObj.transform.Find("Target");
-		if(stick == null)
+		Transform target = levelObj.transform.Find("Target");
+		if(target == null)
 		{
-			stick = levelObj.transform.Find("Target(Clone)");
+			target = levelObj.transform.Find("Target(Clone)");
 		}
-		if(stick == null)
+		if(target == null)
 		{
-			stick = levelObj.transform.Find("Stickman");
+			target = levelObj.transform.Find("Stickman");
 		}
-		if(stick == null)
+		if(target == null)
 		{
-			stick = levelObj.transform.Find("Portal");
+			target = levelObj.transform.Find("Portal");
 		}
-		if(stick != null)
+		if(target != null)
 		{
-			var obj = Resources.Load<GameObject>("Prefabs/LevelSceneMask");
-			if(obj != null)
+			var maskPrefab = Resources.Load<GameObject>("Prefabs/LevelSceneMask");
+			if(maskPrefab != null)
 			{
-				GameObject levelSceneMask = GameObject.Instantiate(obj , parentTransform);
+				GameObject levelSceneMask = GameObject.Instantiate(maskPrefab , parentTransform);
 				if(levelSceneMask != null)
 				{
 					Transform navBarHintMask = null;
@@ -44,7 +44,7 @@ public class LevelSceneMaskAnim : MonoBehaviour
 					{
 						navBarHintMask = levelUI.transform.Find("NavBar/HintButton/ShadowMask");
 					}
-					levelSceneMask.GetComponent<LevelSceneMaskAnim>().SetTargetTransform(stick , navBarHintMask);
+					levelSceneMask.GetComponent<LevelSceneMaskAnim>().SetTargetTransform(target , navBarHintMask);
 				}
 			}
 		}

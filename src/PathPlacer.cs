@@ -18,11 +18,11 @@ public class PathPlacer : MonoBehaviour
         Vector2[] points = path.pathInfo.CalculateEvenlySpacedPoints(spacing, resolution);
         foreach (Vector2 point in points)
         {
-            GameObject obj = dot != null ? Instantiate(dot) : new GameObject();
-            obj.name = "HintDot";
-            obj.transform.SetParent(parent);
-            obj.transform.position = point;
-            obj.SetActive(true);
+            GameObject hintDot = dot != null ? Instantiate(dot) : new GameObject();
+            hintDot.name = "HintDot";
+            hintDot.transform.SetParent(parent);
+            hintDot.transform.position = point;
+            hintDot.SetActive(true);
         }
         Debug.Log("+++ PathPlacer rendered " + points.Length + " hint dots");
     }

@@ -94,17 +94,17 @@ public class PauseDialog : Dialog<PauseDialogContext>
     // 更新挑战界面显示的内容
     private void SetChallengeGuideUI()
     {
-        ChallengeConfig conlg = ChallengeInfos.Instance.GetCurrentChallengeConfig();
-        if (conlg == null)
+        ChallengeConfig config = ChallengeInfos.Instance.GetCurrentChallengeConfig();
+        if (config == null)
         {
-            conlg = ChallengeInfos.Instance.Challenges[0];
+            config = ChallengeInfos.Instance.Challenges[0];
         }
-        string name = conlg.DisplayName;
+        string name = config.DisplayName;
         nameText.text = !string.IsNullOrEmpty(name) ? name.ToUpper() : name;
 
         // 玩到第几章
-        int currentLevel = ChallengeInfos.Instance.GetPlayingChapter(conlg.id);
-        progressText.text = LocalizedText.Text("challenge") + " " + currentLevel;
+        int playingChapter = ChallengeInfos.Instance.GetPlayingChapter(config.id);
+        progressText.text = LocalizedText.Text("challenge") + " " + playingChapter;
 
 
         // 更新外观

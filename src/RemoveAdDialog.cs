@@ -320,9 +320,9 @@ public class RemoveAdDialog : Dialog
 
     private void MoveWatchButtonTxtPosition(bool isMove)
     {
-        Vector2 vector = watchADButtonText.rectTransform.anchoredPosition;
-        vector.x = isMove ? 0 : 40;
-        watchADButtonText.rectTransform.anchoredPosition = vector;
+        Vector2 textPosition = watchADButtonText.rectTransform.anchoredPosition;
+        textPosition.x = isMove ? 0 : 40;
+        watchADButtonText.rectTransform.anchoredPosition = textPosition;
     }
 
     private void RefreshTimeLeft()
