@@ -67,10 +67,10 @@ public class StageController : MonoBehaviour
     [SerializeField]
     public GameObject positionCrowds;
 
-    float crwod1InitSpeed;
-    float crwod2InitSpeed;
-    float crwod1InitTransformY;
-    float crwod2InitTransformY;
+    float crowd1InitSpeed;
+    float crowd2InitSpeed;
+    float crowd1InitTransformY;
+    float crowd2InitTransformY;
     bool shouldShake;
     bool isShaking;
     bool isUpgradeUserShowGuide;
@@ -137,9 +137,9 @@ public class StageController : MonoBehaviour
         SetMainStage();
         SetLightsFrame(false);
         SetStickman(StickUpgradeManager.Instance.GetCurrentStickmanLevel());
-        int phoneLevel = StickUpgradeManager.Instance.GetItemUpgradeLevel(StickUpgradeType.Stereo);
-        SetHiFi(positionHiFi1.transform, phoneLevel, 1, false);
-        SetHiFi(positionHiFi2.transform, phoneLevel, 2, false);
+        int hifiLevel = StickUpgradeManager.Instance.GetItemUpgradeLevel(StickUpgradeType.Stereo);
+        SetHiFi(positionHiFi1.transform, hifiLevel, 1, false);
+        SetHiFi(positionHiFi2.transform, hifiLevel, 2, false);
         SetDancerLevel(false);
 
         if (UserStrategy.IsFirstLaunch() && CPlayerPrefs.IsFirstTimePlay())
@@ -790,27 +790,27 @@ public class StageController : MonoBehaviour
     {
         if (crowd1 != null)
         {
-            if (crwod1InitSpeed == 0)
+            if (crowd1InitSpeed == 0)
             {
-                crwod1InitSpeed = crowd1.GetComponent<Animator>().speed;
+                crowd1InitSpeed = crowd1.GetComponent<Animator>().speed;
             }
-            if (crwod1InitTransformY == 0)
+            if (crowd1InitTransformY == 0)
             {
-                crwod1InitTransformY = crowd1.transform.localPosition.y;
+                crowd1InitTransformY = crowd1.transform.localPosition.y;
             }
-            SetCrowdsCheers(isCheers, crowd1, crwod1InitSpeed, crwod1InitTransformY);
+            SetCrowdsCheers(isCheers, crowd1, crowd1InitSpeed, crowd1InitTransformY);
         }
         if (crowd2 != null)
         {
-            if (crwod2InitSpeed == 0)
+            if (crowd2InitSpeed == 0)
             {
-                crwod2InitSpeed = crowd2.GetComponent<Animator>().speed;
+                crowd2InitSpeed = crowd2.GetComponent<Animator>().speed;
             }
-            if (crwod2InitTransformY == 0)
+            if (crowd2InitTransformY == 0)
             {
-                crwod2InitTransformY = crowd2.transform.localPosition.y;
+                crowd2InitTransformY = crowd2.transform.localPosition.y;
             }
-            SetCrowdsCheers(isCheers, crowd2, crwod2InitSpeed, crwod2InitTransformY);
+            SetCrowdsCheers(isCheers, crowd2, crowd2InitSpeed, crowd2InitTransformY);
         }
         
     }
@@ -831,12 +831,12 @@ public class StageController : MonoBehaviour
     
     void ShowMusicNotes()
     {
-        int p = StickUpgradeManager.Instance.GetItemUpgradeLevel(StickUpgradeType.Dancer);
-        if (p >= 1)
+        int dancerLevel = StickUpgradeManager.Instance.GetItemUpgradeLevel(StickUpgradeType.Dancer);
+        if (dancerLevel >= 1)
         {
             musicNotes1.gameObject.SetActive(true);
             musicNotes1.Play();
-            if (p >= 2)
+            if (dancerLevel >= 2)
             {
                 musicNotes2.gameObject.SetActive(true);
                 musicNotes2.Play();
