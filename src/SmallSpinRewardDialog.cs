@@ -145,7 +145,7 @@ public class SmallSpinRewardDialog : Dialog
         this.selectedItemIndex = index % this.items.Count;
         for (int i = 0; i < this.items.Count; i++)
         {
-            this.items[i].SetHilightShowing(i == this.selectedItemIndex);
+            this.items[i].SetHighlightShowing(i == this.selectedItemIndex);
         }
     }
 

@@ -88,7 +88,7 @@ public class SmallSpinRewardItem : MonoBehaviour
         }
     }
 
-    public void SetHilightShowing(bool isShowing)
+    public void SetHighlightShowing(bool isShowing)
     {
         highlightImage.gameObject.SetActive(isShowing);
         topPointer.gameObject.SetActive(isShowing);

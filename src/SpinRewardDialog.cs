@@ -51,9 +51,9 @@ public class SpinRewardDialog : Dialog<SpinRewardDialogContext> {
 
         if (dialogContext.PopupWithAnimation) {
             dialogContainer.localScale = Vector3.forward;
-            DG.Tweening.Sequence buttonAnim = DOTween.Sequence();
-            buttonAnim.Append(dialogContainer.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack));
-            buttonAnim.SetUpdate(true);
+            DG.Tweening.Sequence popupAnim = DOTween.Sequence();
+            popupAnim.Append(dialogContainer.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack));
+            popupAnim.SetUpdate(true);
         }
 
         this.lastTime = Time.realtimeSinceStartup;
@@ -178,7 +178,7 @@ public class SpinRewardDialog : Dialog<SpinRewardDialogContext> {
             if (i == CenterIndex) {
                 continue;
             }
-            items[i].SetHilightShowing(i == selectedItemIndex);
+            items[i].SetHighlightShowing(i == selectedItemIndex);
         }
         SoundHelper.Spin();
     }

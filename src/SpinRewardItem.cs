@@ -211,7 +211,7 @@ public class SpinRewardItem : MonoBehaviour
         return null;
     }
 
-    public void SetHilightShowing(bool isShowing)
+    public void SetHighlightShowing(bool isShowing)
     {
         highlightImage.gameObject.SetActive(isShowing);
         topPointer.gameObject.SetActive(isShowing);
