@@ -72,7 +72,7 @@ public class SceneNavigator
         GotoChapterList(forward, true);
     }
 
-    public static void GotoChapterList(bool forward, bool isAinm)
+    public static void GotoChapterList(bool forward, bool isAnim)
     {
         Debug.Log("+++ SceneNavigator_GotoChapterList");
 
@@ -82,7 +82,7 @@ public class SceneNavigator
         }
 
         mIsForward = forward;
-        if (isAinm)
+        if (isAnim)
         {
             TransitionHelper.Instance.DoTransition("ChapterList", forward);
         } else

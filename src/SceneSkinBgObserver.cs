@@ -34,10 +34,10 @@ public class SceneSkinBgObserver : MonoBehaviour
                 {
                     Destroy(themedBg);
                 }
-                SpriteRenderer go = (UnityEngine.GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Background"), gameObject.transform)).GetComponent<SpriteRenderer>();
-                themedBg = go.gameObject;
-                go.sortingOrder = 10;
-                go.drawMode = SpriteDrawMode.Sliced;
+                SpriteRenderer themedBgRenderer = (UnityEngine.GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Background"), gameObject.transform)).GetComponent<SpriteRenderer>();
+                themedBg = themedBgRenderer.gameObject;
+                themedBgRenderer.sortingOrder = 10;
+                themedBgRenderer.drawMode = SpriteDrawMode.Sliced;
                 float balanceRate;
                 if (sizeRate < screenRate)
                 {
@@ -48,8 +48,8 @@ public class SceneSkinBgObserver : MonoBehaviour
                     balanceRate = screenRate / sizeRate;
                 }
 
-                go.size = new Vector2(balanceRate * 10.8f, balanceRate * 19.2f);
-                go.sprite = SceneSkinManager.Instance.CurrentBgSprite;
+                themedBgRenderer.size = new Vector2(balanceRate * 10.8f, balanceRate * 19.2f);
+                themedBgRenderer.sprite = SceneSkinManager.Instance.CurrentBgSprite;
             }
             else if(SceneSkinType.Default == SceneSkinManager.Instance.CurrentSkinType)
             {

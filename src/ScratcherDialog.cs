@@ -42,9 +42,9 @@ public class ScratcherDialog : Dialog<ScratcherDialogContext>
 
         isClosed = false;
 
-        GiftType[] scatcherGiftTypeList = GiftManager.Instance.GetScatcherGiftTypeList();
-        this.luckyCardItem.SetCardInfo(scatcherGiftTypeList[0], false);
-        this.dreamCardItem.SetCardInfo(scatcherGiftTypeList[1], !this.dialogContext.IsRewardFree);
+        GiftType[] scratcherGiftTypeList = GiftManager.Instance.GetScatcherGiftTypeList();
+        this.luckyCardItem.SetCardInfo(scratcherGiftTypeList[0], false);
+        this.dreamCardItem.SetCardInfo(scratcherGiftTypeList[1], !this.dialogContext.IsRewardFree);
 
 
         Reg.EventDispatcher.AddEventListener<AppEvent>("go_next_level", this.OnGoNextLevel);

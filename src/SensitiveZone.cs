@@ -62,10 +62,10 @@ public class SensitiveZone : MonoBehaviour {
     // 用于保留原来动态绘制path的方法
     public void DestroySelf() {
         if (null != next) {
-            SensitiveZone temp = next;
+            SensitiveZone nextZone = next;
             Timer.Schedule(0.1f, () => {
-                if (null != temp) {
-                    temp.RenderPath();
+                if (null != nextZone) {
+                    nextZone.RenderPath();
                 }
             }, PathPlacer);
         }

@@ -68,7 +68,7 @@ public class SkinPreviewDialog : Dialog
 		base.Close();
 	}
 
-	private void UpdateVideoButtonStas(bool isLoaded)
+	private void UpdateVideoButtonStatus(bool isLoaded)
 	{
 		bool shownLoading = !isLoaded;
 
@@ -83,7 +83,7 @@ public class SkinPreviewDialog : Dialog
 
 	private void OnVideoLoaded(AppEvent evt)
 	{
-		this.UpdateVideoButtonStas(AppHintRewardAd.Double.IsLoadedWhenShow());
+		this.UpdateVideoButtonStatus(AppHintRewardAd.Double.IsLoadedWhenShow());
 	}
 
 	private void OnVideoReward(AppEvent<string> evt)

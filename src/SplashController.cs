@@ -16,13 +16,13 @@ public class SplashController : MonoBehaviour
     private void Start()
     {
         Input.multiTouchEnabled = false; //disable multi-touch
-        if (!HandeleNotification())
+        if (!HandleNotification())
         {
             SceneManager.LoadScene(UserStrategy.GetHomeSceneName());
         }
     }
 
-    public bool HandeleNotification()
+    public bool HandleNotification()
     {
         bool flag = false;
         if (!Reg.isFromHintNotify && PlatformUtils.IsFromHintVideoNotify())
@@ -32,8 +32,7 @@ public class SplashController : MonoBehaviour
         }
         else if (!Reg.isFromStickManNotify && PlatformUtils.IsFromStickManNotify())
         {
-            int maxPassedLevel = GameRecord.MaxPassedLevel;
-            SceneNavigator.GotoLevelList(true, maxPassedLevel + 1, false);
+            SceneNavigator.GotoLevelList(true, GameRecord.MaxPassedLevel + 1, false);
             flag = true;
         }
         else if (!Reg.isFromSuperBundleNotify && PlatformUtils.IsFromSuperBundleNotify())
