@@ -58,7 +58,7 @@ public class ScratcherDialog : Dialog<ScratcherDialogContext>
     }
 
     void Start() {
-        if ((float)Screen.width/(float)Screen.height >= 0.7f) {
+        if ((float)Screen.width/Screen.height >= 0.7f) {
             this.dialogContainer.sizeDelta = new Vector2(this.dialogContainer.sizeDelta.x, this.dialogContainer.sizeDelta.y - 420);
             this.dreamCardItem.gameObject.SetActive(false);
         }

@@ -549,8 +549,7 @@ public class StageController : MonoBehaviour
         stickman = UpgradeItem(stickmanArray, positionStickman.transform, level);
         if (level == 2)
         {
-            Animator anim = stickman.GetComponent<Animator>();
-            anim.SetBool("turnsRight", true);
+            stickman.GetComponent<Animator>().SetBool("turnsRight", true);
         }
     }
     

@@ -141,9 +141,7 @@ public class ShopItem : MonoBehaviour
         } else if(amount <= 48000) {
             resPath = string.Format(resPath + "{0}", 4);
         }
-        Sprite sprite = Resources.Load<Sprite>(resPath);
-
-        coinsImage.sprite = sprite;
+        coinsImage.sprite = Resources.Load<Sprite>(resPath);
     }
 
 }
