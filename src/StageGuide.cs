@@ -15,7 +15,7 @@ public class StageGuide : MonoBehaviour
         transform.position = locator.position;
     }
 
-    public void StarAnim()
+    public void StartAnim()
     {
         StopAnim();
         transform.localScale = Vector3.one;

@@ -70,7 +70,7 @@ public class StageGuideDialog : Dialog<StageGuideDialogContext> {
                     break;
             }
             stageGuide.SetGuideType(dialogContext.Type, locator);
-            stageGuide.StarAnim();
+            stageGuide.StartAnim();
         }
 
         playLevel.text = string.Format("{0}", GameRecord.GetDisplayLevel(GameRecord.CurrentLevel));
