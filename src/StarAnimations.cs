@@ -12,7 +12,7 @@ using DG.Tweening;
 public class StarAnimations : MonoBehaviour {
 
 	private float lastTime;
-	private bool isCancled = false;
+	private bool isCanceled = false;
 	private Vector3 initPosition;
 	private Vector3 endPosition;
 	private float animDuration = 1.2f;
@@ -55,7 +55,7 @@ public class StarAnimations : MonoBehaviour {
 	public void WinAnim()
 	{
 		Transform starTransform = null;
-		Transform circelTransform = null;
+		Transform circleTransform = null;
 		Transform centerTransform = null;
 		Transform winTransform = null;
 		// Only direct children are searched, by exact name; if a name appears twice, the last
@@ -68,7 +68,7 @@ public class StarAnimations : MonoBehaviour {
 			}
 			else if(t.name.Equals("LightCircle"))
 			{
-				circelTransform = t;
+				circleTransform = t;
 			}
 			else if(t.name.Equals("LightCenter"))
 			{
@@ -81,8 +81,8 @@ public class StarAnimations : MonoBehaviour {
 		}
 		var sequence = DOTween.Sequence();
 		sequence.Append(starTransform.DOScale(0f , 0.2f).SetEase(Ease.Flash));
-		sequence.Append(circelTransform.DOScale(1.8f , 0.25f).SetEase(Ease.OutExpo));
-		sequence.Join(circelTransform.GetComponent<SpriteRenderer>().DOFade(0.2f , 0.25f).SetEase(Ease.OutExpo));
+		sequence.Append(circleTransform.DOScale(1.8f , 0.25f).SetEase(Ease.OutExpo));
+		sequence.Join(circleTransform.GetComponent<SpriteRenderer>().DOFade(0.2f , 0.25f).SetEase(Ease.OutExpo));
 		sequence.Join(centerTransform.DOScale(1.5f , 0.25f).SetEase(Ease.OutExpo));
 		// The particles start 0.02 s into the sequence and are stopped 1.8 s after that.
 		sequence.InsertCallback(0.02f, () => {
@@ -95,7 +95,7 @@ public class StarAnimations : MonoBehaviour {
 			});
 		sequence.OnComplete(() => {
 			starTransform.gameObject.SetActive(false);
-			circelTransform.gameObject.SetActive(false);
+			circleTransform.gameObject.SetActive(false);
 			centerTransform.gameObject.SetActive(false);
 		});
 	}

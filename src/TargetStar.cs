@@ -46,14 +46,14 @@ public class TargetStar : MonoBehaviour
 
             float moveTime = 1f;
 
-            var coinSeq = DOTween.Sequence();
-            coinSeq.Append(canvas.Star.transform.DOMoveY(canvas.Star.transform.position.y + 400f, moveTime));
-            coinSeq.Join(canvas.Star.transform.DOScale(Vector3.one * 1.2f, 0.2f));
-            coinSeq.Join(canvas.Star.DOFade(0, 0.4f).SetDelay(0.4f));
+            var starSeq = DOTween.Sequence();
+            starSeq.Append(canvas.Star.transform.DOMoveY(canvas.Star.transform.position.y + 400f, moveTime));
+            starSeq.Join(canvas.Star.transform.DOScale(Vector3.one * 1.2f, 0.2f));
+            starSeq.Join(canvas.Star.DOFade(0, 0.4f).SetDelay(0.4f));
             // The star uses the same timing as the coin pickup: it rises over 1s and fades between
             // 0.4s and 0.8s, on unscaled time.
-            coinSeq.SetUpdate(true);
-            coinSeq.OnComplete(delegate { Destroy(canvas.gameObject); });
+            starSeq.SetUpdate(true);
+            starSeq.OnComplete(delegate { Destroy(canvas.gameObject); });
 
             gameObject.SetActive(false);
         }else
