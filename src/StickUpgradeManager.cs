@@ -124,9 +124,9 @@ public class StickUpgradeManager : MonoBehaviour
 	
 	public List<StickUpgradeItem> GetStickmanLevelItems()
 	{
-		List<StickUpgradeItem> dict = upgradeConfig.upgrade_stickmen.ToList();
-		dict.AddRange(upgradeConfig.unlock_stickmen);
-		return dict;
+		List<StickUpgradeItem> items = upgradeConfig.upgrade_stickmen.ToList();
+		items.AddRange(upgradeConfig.unlock_stickmen);
+		return items;
 	}
 	
     public int GetCurrentStickmanUpgradeLevel()
@@ -153,12 +153,12 @@ public class StickUpgradeManager : MonoBehaviour
 	
 	public UpgradeItem GetCurrentStickmanUpgradeItem()
 	{
-		int itemUpgradeLevel = stickmanUpgradeLevel/SUBLEVELS_IN_UPGRADE_LEVEL;
-		if (itemUpgradeLevel < upgradeConfig.upgrade_stickmen.Length)
+		int stickmanItemLevel = stickmanUpgradeLevel/SUBLEVELS_IN_UPGRADE_LEVEL;
+		if (stickmanItemLevel < upgradeConfig.upgrade_stickmen.Length)
 		{
-			StickUpgradeItem stickItem = upgradeConfig.upgrade_stickmen[itemUpgradeLevel];
+			StickUpgradeItem stickItem = upgradeConfig.upgrade_stickmen[stickmanItemLevel];
 			UpgradeItem item = new UpgradeItem();
-			item.NextItemLevel = itemUpgradeLevel + 1;
+			item.NextItemLevel = stickmanItemLevel + 1;
 			item.UpgradeType = stickItem.type;
 			item.UnlockCoins = GetStickmanUpgradeCost();
 			item.UnlockProgress = stickItem.unlock_progress;
@@ -186,7 +186,7 @@ public class StickUpgradeManager : MonoBehaviour
 		hasChange = false;
 	}
 	
-	private static Comparison<UpgradeItem> tz;
+	private static Comparison<UpgradeItem> upgradeItemComparison;
 
 	public bool UpgradeItem(StickUpgradeType upgradeType)
 	{
@@ -303,22 +303,22 @@ public class StickUpgradeManager : MonoBehaviour
 		int currLevel = GameRecord.GetDisplayLevel(GameRecord.CurrentLevel);
 		int maxPassedLevel = GameRecord.GetDisplayLevel(GameRecord.MaxPassedLevel);
 
-		StickUpgradeItem[] unlockedItems = GetRareStickmanItems();
-		if (unlockedItems == null || unlockedItems.Length == 0)
+		StickUpgradeItem[] rareItems = GetRareStickmanItems();
+		if (rareItems == null || rareItems.Length == 0)
 		{
 			return null;
 		}
 		
 		if (currLevel == 17 && maxPassedLevel <= 17 && !isRandom)
 		{
-			return unlockedItems[0];
+			return rareItems[0];
 		}
 		if (currLevel == 32 && maxPassedLevel <= 32 && !isRandom)
 		{
-			return unlockedItems[1];
+			return rareItems[1];
 		}
 		
-		StickUpgradeItem[] lockedItems = GetLockedRareItems(unlockedItems);
+		StickUpgradeItem[] lockedItems = GetLockedRareItems(rareItems);
 		if (lockedItems != null && lockedItems.Length > 0)
 		{
 			return lockedItems[UnityEngine.Random.Range(0, lockedItems.Length)];
@@ -548,9 +548,9 @@ public class StickUpgradeManager : MonoBehaviour
 			return null;
 		}
 		
-		if (tz == null)
+		if (upgradeItemComparison == null)
 		{
-			tz = (item1, item2) => {
+			upgradeItemComparison = (item1, item2) => {
 				if (item1.UnlockProgress != item2.UnlockProgress)
 				{
 					return item1.UnlockProgress.CompareTo(item2.UnlockProgress);
@@ -559,7 +559,7 @@ public class StickUpgradeManager : MonoBehaviour
 			};
 		}
 		
-		list.Sort(tz);
+		list.Sort(upgradeItemComparison);
 		
 		return list[list.Count - 1];
 	}
