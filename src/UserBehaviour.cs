@@ -56,8 +56,8 @@ public class UserBehaviour {
 		return isFreeHintEnable;
 	}
 
-	public void SetSkipLevelEnable(bool isEnbale){
-		this.isSkipLevelEnable = isEnbale;
+	public void SetSkipLevelEnable(bool isEnable){
+		this.isSkipLevelEnable = isEnable;
 	}
 
 	public bool IsSkipLevelEnable(){
@@ -325,20 +325,20 @@ public class UserBehaviour {
 
 	public void RecordLevelStarTime()
 	{
-		int levelStarTime = TimeUtil.GetCurentUnixTimeStamp();
-		PlayerPrefs.SetInt("level_start_time", levelStarTime);
+		int levelStartTime = TimeUtil.GetCurentUnixTimeStamp();
+		PlayerPrefs.SetInt("level_start_time", levelStartTime);
 		PlayerPrefs.Save();
 	}
 
 	public bool IsOutFloatHintEndTime()
 	{
-		int levelStarTime = PlayerPrefs.GetInt("level_start_time",0);
-		return TimeUtil.GetCurentUnixTimeStamp() - levelStarTime > 30;
+		int levelStartTime = PlayerPrefs.GetInt("level_start_time",0);
+		return TimeUtil.GetCurentUnixTimeStamp() - levelStartTime > 30;
 	}
 
 	public int GetLevelConsumeTime()
 	{
-		int levelStarTime = PlayerPrefs.GetInt("level_start_time",0);
-		return TimeUtil.GetCurentUnixTimeStamp() - levelStarTime;
+		int levelStartTime = PlayerPrefs.GetInt("level_start_time",0);
+		return TimeUtil.GetCurentUnixTimeStamp() - levelStartTime;
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using SimpleJSON;
 
 public class UserStrategy {
-    private const int CHALLENGE_UNLOCKED_LEVLES = 60;
+    private const int CHALLENGE_UNLOCKED_LEVELS = 60;
     private static int launchCount;
     private const string PREF_KEY_LAUNCH_COUNT = "us_launch_count";
     private const string PREF_KEY_FIRST_LAUNCH_TIME = "us_first_launch_time";
@@ -68,7 +68,7 @@ public class UserStrategy {
     }
 
 	public static bool IsChallengeUnlocked() {
-		return (GameRecord.MaxPassedLevel - GameRecord.TutorialLevelCount) >= CHALLENGE_UNLOCKED_LEVLES;
+		return (GameRecord.MaxPassedLevel - GameRecord.TutorialLevelCount) >= CHALLENGE_UNLOCKED_LEVELS;
 	}
 
     /// <summary>
@@ -356,7 +356,7 @@ public class UserStrategy {
             return false;
         }
 
-        if (Utils.TimeUtil.GetCurentUnixTimeStamp() - CPlayerPrefs.GetInt("last_watch_video_ad_time", 0) < CHALLENGE_UNLOCKED_LEVLES) {
+        if (Utils.TimeUtil.GetCurentUnixTimeStamp() - CPlayerPrefs.GetInt("last_watch_video_ad_time", 0) < CHALLENGE_UNLOCKED_LEVELS) {
             return false;
         }
 
@@ -396,7 +396,7 @@ public class UserStrategy {
             return false;
         }
 
-        if (Utils.TimeUtil.GetCurentUnixTimeStamp() - CPlayerPrefs.GetInt("last_watch_video_ad_time", 0) < CHALLENGE_UNLOCKED_LEVLES) {
+        if (Utils.TimeUtil.GetCurentUnixTimeStamp() - CPlayerPrefs.GetInt("last_watch_video_ad_time", 0) < CHALLENGE_UNLOCKED_LEVELS) {
             return false;
         }
 
@@ -500,19 +500,19 @@ public class UserStrategy {
     /// <summary>
     /// 记录未获得三星的关卡信息
     /// </summary>
-    public static void RecordNone3StarPassedLevel(bool isForcceRefresh, int starCount) {
-        if(isForcceRefresh) {
+    public static void RecordNone3StarPassedLevel(bool isForceRefresh, int starCount) {
+        if(isForceRefresh) {
             UpdateNone3StarPassedLevel(false, starCount);
             return;
         }
 
-        int result = GameRecord.StarInfo.GetLevelStar(GameRecord.CurrentLevel);
-        if(result == 0 && starCount < 3) {
+        int levelStar = GameRecord.StarInfo.GetLevelStar(GameRecord.CurrentLevel);
+        if(levelStar == 0 && starCount < 3) {
             UpdateNone3StarPassedLevel(true, starCount);
             return;
         }
 
-        if(result > 0 && result < 3 && starCount == 3) {
+        if(levelStar > 0 && levelStar < 3 && starCount == 3) {
             UpdateNone3StarPassedLevel(false, starCount);
         }
     }
@@ -525,9 +525,9 @@ public class UserStrategy {
         }
 
         for (int i = GameRecord.StarInfo.starNumPerLevel.Count; i > GameRecord.TutorialLevelCount; i--) {
-            int result = GameRecord.StarInfo.GetLevelStar(i);
+            int levelStar = GameRecord.StarInfo.GetLevelStar(i);
 
-            if (result > 0 && result < 3 && !isContainCurLevel) {
+            if (levelStar > 0 && levelStar < 3 && !isContainCurLevel) {
                 if (starCount == 3 && GameRecord.CurrentLevel == i) {
                     continue;
                 } 
@@ -670,14 +670,14 @@ public class UserStrategy {
     }
 
     public static bool IsShowFreeFloatPig() {
-        int num = CPlayerPrefs.GetInt("free_float_pig_count", 0);
-        return num < 3;
+        int count = CPlayerPrefs.GetInt("free_float_pig_count", 0);
+        return count < 3;
     }
 
     public static void RecordShowFreeFloatPigTime() {
-        int num = CPlayerPrefs.GetInt("free_float_pig_count", 0);
-        num++;
-        CPlayerPrefs.SetInt("free_float_pig_count", num);
+        int count = CPlayerPrefs.GetInt("free_float_pig_count", 0);
+        count++;
+        CPlayerPrefs.SetInt("free_float_pig_count", count);
         CPlayerPrefs.Save();
     }
 
@@ -707,20 +707,20 @@ public class UserStrategy {
     }
 
     public static void RecordVideoAdWatchTimes() {
-        int num = CPlayerPrefs.GetInt("watch_video_ad_count", 0);
-        num++;
-        CPlayerPrefs.SetInt("watch_video_ad_count", num);
-        int num1 = CPlayerPrefs.GetInt("watch_video_ad_total_count", 0);
-        num1++;
-        CPlayerPrefs.SetInt("watch_video_ad_total_count", num1);
+        int count = CPlayerPrefs.GetInt("watch_video_ad_count", 0);
+        count++;
+        CPlayerPrefs.SetInt("watch_video_ad_count", count);
+        int totalCount = CPlayerPrefs.GetInt("watch_video_ad_total_count", 0);
+        totalCount++;
+        CPlayerPrefs.SetInt("watch_video_ad_total_count", totalCount);
         CPlayerPrefs.Save();
     }
 
     public static void ResetVideoAdWatchTimes() {
-        int num = CPlayerPrefs.GetInt("watch_video_ad_count", 0);
-        if(num >= 5) {
-            num -= 5;
-            CPlayerPrefs.SetInt("watch_video_ad_count", num);
+        int count = CPlayerPrefs.GetInt("watch_video_ad_count", 0);
+        if(count >= 5) {
+            count -= 5;
+            CPlayerPrefs.SetInt("watch_video_ad_count", count);
             CPlayerPrefs.Save();
         }
     }
