@@ -22,7 +22,6 @@ public class StarCountSetter : MonoBehaviour
 
     public void UpdateStarCount()
     {
-        var chapter = GameRecord.CurrentChapter;
-        text.text = chapter.Star.ToString();
+        text.text = GameRecord.CurrentChapter.Star.ToString();
     }
 }
