@@ -83,17 +83,17 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 		}
 		Time.timeScale = 0f;
 		initReward = dialogContext.heartsCount;
-		SetHeartsText(initReward, isSetAdNum: true);
+		SetHeartsText(initReward, true);
 		if (AppHintRewardAd.LoginReward.IsLoadedWhenShow())
 		{
-			watchADButtonLoading.gameObject.SetActive(value: false);
-			videoImage.SetActive(value: true);
+			watchADButtonLoading.gameObject.SetActive(false);
+			videoImage.SetActive(true);
 			watchADButton.interactable = true;
 		}
 		else
 		{
-			watchADButtonLoading.gameObject.SetActive(value: true);
-			videoImage.SetActive(value: false);
+			watchADButtonLoading.gameObject.SetActive(true);
+			videoImage.SetActive(false);
 			watchADButton.interactable = false;
 			shownWatchADLoading = true;
 		}
@@ -102,33 +102,31 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 		dialogContainer.localScale = Vector3.forward;
 		tweener = DOTween.Sequence();
 		tweener.Append(dialogContainer.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack));
-		tweener.SetUpdate(isIndependentUpdate: true);
+		tweener.SetUpdate(true);
 	}
 
 	public static float GetWelcomeBackRewardHearts()
 	{
-		int num = 3600;
-		int num2 = 600;
-		long curentUnixTimeStamp = TimeUtil.GetCurentUnixTimeStamp();
+		int maxAwaySeconds = 3600;
+		int minAwaySeconds = 600;
+		long now = TimeUtil.GetCurentUnixTimeStamp();
 		long lastQuitTime = PlatformUtils.GetLastQuitTime();
-		if (lastQuitTime > 0 && curentUnixTimeStamp - lastQuitTime >= num2)
+		if (lastQuitTime > 0 && now - lastQuitTime >= minAwaySeconds)
 		{
-			long num3 = curentUnixTimeStamp - lastQuitTime;
-			if (num3 > num)
+			long awaySeconds = now - lastQuitTime;
+			if (awaySeconds > maxAwaySeconds)
 			{
-				num3 = num;
+				awaySeconds = maxAwaySeconds;
 			}
-			float num4 = (float)num3 * StickUpgradeManager.Instance.GetHeartCountPerTap() / 10f;
-			return num4;
+			return (float)awaySeconds * StickUpgradeManager.Instance.GetHeartCountPerTap() / 10f;
 		}
 		return 0f;
 	}
 
 	public static float GetWelcomeBackMaxRewardHearts()
 	{
-		int num = 3600;
-		float num2 = (float)num * StickUpgradeManager.Instance.GetHeartCountPerTap() / 10f;
-		return num2;
+		int maxAwaySeconds = 3600;
+		return (float)maxAwaySeconds * StickUpgradeManager.Instance.GetHeartCountPerTap() / 10f;
 	}
 
 	public static string ConvertHeartsAmountToString(float heartsCount)
@@ -151,15 +149,14 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 
 	private void SetHeartsText(float heartsCount, bool isSetAdNum)
 	{
-		string text = ConvertHeartsAmountToString(heartsCount);
-		initCountText.text = text + " Fans";
+		initCountText.text = ConvertHeartsAmountToString(heartsCount) + " Fans";
 	}
 
 	public static bool ShowDialog(MonoBehaviour monoBehaviour)
 	{
-		if (CPlayerPrefs.GetBool("welcome_back_first_time", defaultValue: true))
+		if (CPlayerPrefs.GetBool("welcome_back_first_time", true))
 		{
-			CPlayerPrefs.SetBool("welcome_back_first_time", value: false);
+			CPlayerPrefs.SetBool("welcome_back_first_time", false);
 			return false;
 		}
 		long lastQuitTime = PlatformUtils.GetLastQuitTime();
@@ -210,16 +207,16 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 
 	private void ClaimWithAnim(float finalNum)
 	{
-		SetHeartsText(finalNum, isSetAdNum: false);
-		CanvasGroup component = dialogContainer.GetComponent<CanvasGroup>();
+		SetHeartsText(finalNum, false);
+		CanvasGroup canvasGroup = dialogContainer.GetComponent<CanvasGroup>();
 		Sequence s = DOTween.Sequence();
-		s.SetUpdate(isIndependentUpdate: true);
+		s.SetUpdate(true);
 		s.Append(hearts.transform.DOLocalMoveY(500f, 1.3f));
 		s.Join(hearts.transform.DOScale(1.2f, 0.2f).SetEase(Ease.OutBack));
 		s.InsertCallback(0.6f, delegate
 		{
 			Sequence sequence = DOTween.Sequence();
-			sequence.SetUpdate(isIndependentUpdate: true);
+			sequence.SetUpdate(true);
 			sequence.Append(hearts.GetComponent<CanvasGroup>().DOFade(0f, 0.7f));
 			sequence.OnComplete(delegate
 			{
@@ -246,16 +243,16 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 			return;
 		}
 		isRewarded = true;
-		float num = initReward;
+		float reward = initReward;
 		if (hasReward)
 		{
-			num += initReward;
+			reward += initReward;
 		}
-		GameRecord.AddHearts(num);
-		ClaimWithAnim(num);
+		GameRecord.AddHearts(reward);
+		ClaimWithAnim(reward);
 	}
 
-	private IEnumerator DelayExcuteTask(float time, int coinNum)
+	private IEnumerator DelayExecuteTask(float time, int coinNum)
 	{
 		yield return new WaitForSeconds(time);
 		PlayAnim(coinNum);
@@ -266,11 +263,11 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 		if (!isShowRewardAnim)
 		{
 			isShowRewardAnim = true;
-			AddCoinAnimation addCoinAnimation = Resources.Load<AddCoinAnimation>("Dialogs/AddCoinsAnim");
-			AddCoinAnimation addCoinAnimation2 = UnityEngine.Object.Instantiate(addCoinAnimation);
-			addCoinAnimation2.gameObject.SetActive(true);
-			addCoinAnimation2.AddCoins = coins;
-			addCoinAnimation2.isPositionCenter = false;
+			AddCoinAnimation prefab = Resources.Load<AddCoinAnimation>("Dialogs/AddCoinsAnim");
+			AddCoinAnimation addCoinAnimation = UnityEngine.Object.Instantiate(prefab);
+			addCoinAnimation.gameObject.SetActive(true);
+			addCoinAnimation.AddCoins = coins;
+			addCoinAnimation.isPositionCenter = false;
 		}
 	}
 
@@ -290,8 +287,8 @@ public class WelcomeBackStageDialog : Dialog<WelcomeBackStageDialogContext>
 		if (shownWatchADLoading)
 		{
 			watchADButton.interactable = true;
-			videoImage.SetActive(value: true);
-			watchADButtonLoading.gameObject.SetActive(value: false);
+			videoImage.SetActive(true);
+			watchADButtonLoading.gameObject.SetActive(false);
 			shownWatchADLoading = false;
 		}
 	}
