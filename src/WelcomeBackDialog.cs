@@ -71,15 +71,15 @@ public class WelcomeBackDialog : Dialog
 		initCountText.text = "+" + initReward;
 		if (AppHintRewardAd.LoginReward.IsLoadedWhenShow())
 		{
-			watchADButtonLoading.gameObject.SetActive(value: false);
-			videoImage.SetActive(value: true);
+			watchADButtonLoading.gameObject.SetActive(false);
+			videoImage.SetActive(true);
 			watchADButton.interactable = true;
 			AndroidAdBridge.Instance.logMsg("WelcomeBackDialog 111:");
 		}
 		else
 		{
-			watchADButtonLoading.gameObject.SetActive(value: true);
-			videoImage.SetActive(value: false);
+			watchADButtonLoading.gameObject.SetActive(true);
+			videoImage.SetActive(false);
 			watchADButton.interactable = false;
 			shownWatchADLoading = true;
 		}
@@ -107,7 +107,7 @@ public class WelcomeBackDialog : Dialog
 		{
 			SoundHelper.Button();
 			isRewarded = true;
-			StartCoroutine(DelayExcuteTask(0.3f, initReward));
+			StartCoroutine(DelayExecuteTask(0.3f, initReward));
 			PlatformUtils.ReportRealTimeEvent("welback", "claim", string.Empty);
 		}
 	}
@@ -125,15 +125,15 @@ public class WelcomeBackDialog : Dialog
 
 	private void OnVideoClosed(AppEvent evt)
 	{
-		int a = initReward;
+		int coins = initReward;
 		if (hasReward)
 		{
-			a += 200;
+			coins += 200;
 		}
-		StartCoroutine(DelayExcuteTask(0.3f, a));
+		StartCoroutine(DelayExecuteTask(0.3f, coins));
 	}
 
-	private IEnumerator DelayExcuteTask(float time, int coinNum)
+	private IEnumerator DelayExecuteTask(float time, int coinNum)
 	{
 		yield return new WaitForSeconds(time);
 		PlayAnim(coinNum);
@@ -144,11 +144,11 @@ public class WelcomeBackDialog : Dialog
 		if (!isShowRewardAnim)
 		{
 			isShowRewardAnim = true;
-			AddCoinAnimation addCoinAnimation = Resources.Load<AddCoinAnimation>("Dialogs/AddCoinsAnim");
-			AddCoinAnimation addCoinAnimation2 = Object.Instantiate(addCoinAnimation);
-			addCoinAnimation2.gameObject.SetActive(true);
-			addCoinAnimation2.AddCoins = coins;
-			addCoinAnimation2.isPositionCenter = false;
+			AddCoinAnimation prefab = Resources.Load<AddCoinAnimation>("Dialogs/AddCoinsAnim");
+			AddCoinAnimation addCoinAnimation = Object.Instantiate(prefab);
+			addCoinAnimation.gameObject.SetActive(true);
+			addCoinAnimation.AddCoins = coins;
+			addCoinAnimation.isPositionCenter = false;
 		}
 	}
 
@@ -168,8 +168,8 @@ public class WelcomeBackDialog : Dialog
 		if (shownWatchADLoading)
 		{
 			watchADButton.interactable = true;
-			videoImage.SetActive(value: true);
-			watchADButtonLoading.gameObject.SetActive(value: false);
+			videoImage.SetActive(true);
+			watchADButtonLoading.gameObject.SetActive(false);
 			shownWatchADLoading = false;
 		}
 	}
