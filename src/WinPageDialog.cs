@@ -301,7 +301,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         isShowStageUpgradeGuide = IsShowStageUpgradeGuide(displayLevel) || ShouldShowStickmanUpgradeGuide(displayLevel);
         if (dialogContext.ShowGameCenter)
         {
-            starArea.SetStarCount(dialogContext.StarCount, ShowPaticleAnim, false);
+            starArea.SetStarCount(dialogContext.StarCount, ShowParticleAnim, false);
             goToGameCenter();
         }
         else
@@ -320,10 +320,10 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
         if (navbarCoinText)
         {
-            var observe = navbarCoinText.GetComponent<CoinSetter>();
-            if (observe)
+            var coinSetter = navbarCoinText.GetComponent<CoinSetter>();
+            if (coinSetter)
             {
-                observe.SetPageName("win");
+                coinSetter.SetPageName("win");
             }
         }
     }
@@ -402,8 +402,8 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
     private void PlayHandGuideAnim()
     {
-        GameObject obj = Resources.Load<GameObject>("Prefabs/Guides/HintGuideHand");
-        guideHand = GameObject.Instantiate(obj, challengeGuideBtn.transform) as GameObject;
+        GameObject handPrefab = Resources.Load<GameObject>("Prefabs/Guides/HintGuideHand");
+        guideHand = GameObject.Instantiate(handPrefab, challengeGuideBtn.transform);
         if (guideHand)
         {
             guideHand.transform.position = new Vector3(guideHand.transform.position.x + 0.15f, guideHand.transform.position.y + 0.6f, guideHand.transform.position.z);
@@ -687,9 +687,9 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
             MoveUpFromOutScreenAnim(moreSolutionButton);
             MoveUpFromOutScreenAnim(communityBgContainer);
 
-            RectTransform leaderboardContainerIcon = leaderBoaderContainer.GetComponent<RectTransform>();
-            leaderboardContainerIcon.anchoredPosition -= new Vector2(0, 800);
-            tweener.Join(leaderboardContainerIcon.DOAnchorPosY(leaderboardContainerIcon.anchoredPosition.y + 800f, 0.4f).SetEase(Ease.OutBack));
+            RectTransform leaderboardContainerRect = leaderBoaderContainer.GetComponent<RectTransform>();
+            leaderboardContainerRect.anchoredPosition -= new Vector2(0, 800);
+            tweener.Join(leaderboardContainerRect.DOAnchorPosY(leaderboardContainerRect.anchoredPosition.y + 800f, 0.4f).SetEase(Ease.OutBack));
 
             if (rewardCoin > 0)
             {
@@ -716,7 +716,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
                 }
             }
 
-            starArea.SetStarCount(dialogContext.StarCount, ShowPaticleAnim, true);
+            starArea.SetStarCount(dialogContext.StarCount, ShowParticleAnim, true);
         }
 
         tweener.SetUpdate(true);
@@ -741,7 +741,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         seq.SetUpdate(true);
     }
 
-    private void ShowPaticleAnim()
+    private void ShowParticleAnim()
     {
     }
 
@@ -792,8 +792,8 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
         moreSolutionButton.anchoredPosition = new Vector2(moreSolutionButton.anchoredPosition.x, moreSolutionButtonY - (infos == null ? 0 : 200 * infos.Count));
 
-        RectTransform leaderboardContainerIcon = leaderBoaderContainer.GetComponent<RectTransform>();
-        leaderboardContainerIcon.anchoredPosition = new Vector2(leaderboardContainerIcon.anchoredPosition.x, moreSolutionButtonY);
+        RectTransform leaderboardContainerRect = leaderBoaderContainer.GetComponent<RectTransform>();
+        leaderboardContainerRect.anchoredPosition = new Vector2(leaderboardContainerRect.anchoredPosition.x, moreSolutionButtonY);
 
         communityContainer.sizeDelta = new Vector2(communityContainer.sizeDelta.x, communityContainerHeight + (infos == null ? 0 : 200 * infos.Count) + 100);
 
@@ -862,8 +862,8 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
         if (infos != null && infos.Count > 0)
         {
-            RectTransform leaderboardContainerIcon = leaderBoaderContainer.GetComponent<RectTransform>();
-            seq.Append(leaderboardContainerIcon.DOAnchorPosY(shareContainerPosY, 0.5f));
+            RectTransform leaderboardContainerRect = leaderBoaderContainer.GetComponent<RectTransform>();
+            seq.Append(leaderboardContainerRect.DOAnchorPosY(shareContainerPosY, 0.5f));
         }
 
         seq.Join(moreSolutionButton.DOAnchorPosY(moreSolutionButton.anchoredPosition.y + moreSolutionButtonPosOffsetY, 0.5f));
@@ -1148,8 +1148,8 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         {
             SoundHelper.Button();
 
-            AppHintRewardAd type = !isChallenge ? AppHintRewardAd.Double : AppHintRewardAd.ChallengeMode;
-            VideoController.Instance.TryLookVideo(type);
+            AppHintRewardAd rewardAd = !isChallenge ? AppHintRewardAd.Double : AppHintRewardAd.ChallengeMode;
+            VideoController.Instance.TryLookVideo(rewardAd);
 
             isClickAd = true;
             CPlayerPrefs.RecordRewardedAdViewCount();
@@ -1205,7 +1205,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         }
     }
 
-    private void OnGotGitf()
+    private void OnGotGift()
     {
         if (mCurGiftType == GiftType.Coin_240)
         {
@@ -1252,7 +1252,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
             }
             scratcherEntry.gameObject.SetActive(false);
 
-            OnGotGitf();
+            OnGotGift();
         }
         else
         {
@@ -1314,14 +1314,14 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
             if (mCurGiftType == GiftType.Ball)
             {
-                RectTransform limiteRect = limitMark.GetComponent<RectTransform>();
+                RectTransform limitMarkRect = limitMark.GetComponent<RectTransform>();
                 if (isLoaded)
                 {
-                    limiteRect.anchoredPosition = new Vector2(-227f, 113f);
+                    limitMarkRect.anchoredPosition = new Vector2(-227f, 113f);
                 }
                 else
                 {
-                    limiteRect.anchoredPosition = new Vector2(-227f, 101f);
+                    limitMarkRect.anchoredPosition = new Vector2(-227f, 101f);
                 }
             }
 
@@ -1374,13 +1374,13 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         }
         else if (isShowChallengeGuide)
         {
-            string cName = ChallengeInfos.Instance.GetCurrentChallengeName();
-            if (cName.Equals("X"))
+            string challengeName = ChallengeInfos.Instance.GetCurrentChallengeName();
+            if (challengeName.Equals("X"))
             {
-                cName = "hit_head";
+                challengeName = "hit_head";
             }
 
-            Sprite challengeSprite = ChallengeInfos.GetChallengeSprite(cName);
+            Sprite challengeSprite = ChallengeInfos.GetChallengeSprite(challengeName);
             if (challengeSprite != null)
             {
                 challengeIcon.sprite = challengeSprite;
@@ -1507,36 +1507,36 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
     public static string GetLogTag(GiftType giftType)
     {
-        string str = string.Empty;
+        string logTag = string.Empty;
         switch (giftType)
         {
             case GiftType.Coin_240:
-                str = "coin240";
+                logTag = "coin240";
                 break;
             case GiftType.SpinReward:
-                str = "spin";
+                logTag = "spin";
                 break;
             case GiftType.SpinReward_Box:
-                str = "spin_box";
+                logTag = "spin_box";
                 break;
             case GiftType.Ball:
-                str = "ball";
+                logTag = "ball";
                 break;
             case GiftType.EffectBall:
-                str = "effect_ball";
+                logTag = "effect_ball";
                 break;
             case GiftType.Skin:
-                str = "skin";
+                logTag = "skin";
                 break;
             case GiftType.InkColor:
-                str = "line";
+                logTag = "line";
                 break;
             case GiftType.ScratchCard:
-                str = "scratcher";
+                logTag = "scratcher";
                 break;
         }
 
-        return str;
+        return logTag;
     }
 
     private void SetVideoButtonUI()
@@ -1571,7 +1571,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         }
 
         RectTransform coinImageInVideoBtnRect = coinImageInVideoBtn.GetComponent<RectTransform>();
-        RectTransform coinTextInVideoBtnRect = luckySpinContainer.GetComponent<RectTransform>();
+        RectTransform luckySpinContainerRect = luckySpinContainer.GetComponent<RectTransform>();
 
         switch (mCurGiftType)
         {
@@ -1601,7 +1601,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
                 coinImageInVideoBtn.gameObject.SetActive(false);
                 scratcherEntry.gameObject.SetActive(false);
                 luckySpinContainer.SetActive(true);
-                coinTextInVideoBtnRect.anchoredPosition = new Vector2(coinImageInVideoBtnRect.anchoredPosition.x, 64f);
+                luckySpinContainerRect.anchoredPosition = new Vector2(coinImageInVideoBtnRect.anchoredPosition.x, 64f);
                 break;
 
             case GiftType.SpinReward_Box:
@@ -1636,10 +1636,10 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
                 coinImageInVideoBtn.gameObject.SetActive(false);
                 scratcherEntry.gameObject.SetActive(false);
                 themeText.gameObject.SetActive(true);
-                VideoButtonObserver skinbtnObeserver = watchVideoBtn.GetComponent<VideoButtonObserver>();
-                if (skinbtnObeserver)
+                VideoButtonObserver skinBtnObserver = watchVideoBtn.GetComponent<VideoButtonObserver>();
+                if (skinBtnObserver)
                 {
-                    skinbtnObeserver.SetGiftType(GiftType.Skin);
+                    skinBtnObserver.SetGiftType(GiftType.Skin);
                 }
 
                 reminderTextInVideoBtn.text = "TRY";
@@ -1908,7 +1908,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
 	public void VideoCallback_Spin()
 	{
-		OnGotGitf();
+		OnGotGift();
 		isClickVideoBtn = true;
 		isRewardBtnFree = false;
 		watchVideoBtn.gameObject.SetActive(false);
