@@ -1094,7 +1094,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
 
     public void OnUploadVideoClicked()
     {
-        PlatformUtils.UploadVideo(ImageUtil.GetVideoFilePath(), GameRecord.CurrentLevel, Reg.isWin, dialogContext.UsedInkVolumn, dialogContext.StarCount);
+        PlatformUtils.UploadVideo(ImageUtil.GetVideoFilePath(), GameRecord.CurrentLevel, Reg.isWin, dialogContext.UsedInkVolume, dialogContext.StarCount);
         UserBehaviorUtil.TrackUserBehavior("win", "upload_video", true);
     }
 
@@ -1817,7 +1817,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
         int realLevel = GameRecord.GetRealLevelId(GameRecord.CurrentLevel);
         string pngPath = ImageUtil.GetPassedScreenshotFilePath(Reg.isWin, realLevel);
         string mp4Path = ImageUtil.GetVideoFilePath();
-        PlatformUtils.ShowGameCenter(true, GameRecord.CurrentLevel, Reg.isWin, pngPath, mp4Path, dialogContext.UsedInkVolumn);
+        PlatformUtils.ShowGameCenter(true, GameRecord.CurrentLevel, Reg.isWin, pngPath, mp4Path, dialogContext.UsedInkVolume);
     }
     
     DG.Tweening.Sequence videoBtnAnim;

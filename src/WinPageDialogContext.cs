@@ -4,10 +4,10 @@ using UnityEngine.UI;
 
 public class WinPageDialogContext : DialogContext
 {
-	public WinPageDialogContext(bool isWin, int usedInkVolumn, int highStar, int starCount, bool isRecordVideo, bool isShowIntAd, bool isHideSuperBundleEntry, GiftType giftType, FloatVideoAd floatVideoAd, string from = null) : base(from)
+	public WinPageDialogContext(bool isWin, int usedInkVolume, int highStar, int starCount, bool isRecordVideo, bool isShowIntAd, bool isHideSuperBundleEntry, GiftType giftType, FloatVideoAd floatVideoAd, string from = null) : base(from)
 	{
 		IsWin = isWin;
-		UsedInkVolumn = usedInkVolumn;
+		UsedInkVolume = usedInkVolume;
 		HistoryHighStar = highStar;
 		StarCount = starCount;
 		IsRecordVideo = isRecordVideo;
@@ -23,7 +23,7 @@ public class WinPageDialogContext : DialogContext
 		protected set;
 	}
 
-	public int UsedInkVolumn
+	public int UsedInkVolume
 	{
 		get;
 		protected set;
