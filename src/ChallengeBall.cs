@@ -75,9 +75,9 @@ public class ChallengeBall : MonoBehaviour
         if (null != obstacle && null != obstacle.target)
         {
             var challengeItem = obstacle.target.GetComponent<ChallengeItem>();
-            if (null != challengeItem && !challengeItem.AleadyHit)
+            if (null != challengeItem && !challengeItem.AlreadyHit)
             {
-                challengeItem.AleadyHit = true;
+                challengeItem.AlreadyHit = true;
                 EventDispatcher.DispatchEvent(new AppEvent("show_star_win"));
                 EventDispatcher.DispatchEventWith("touch_obstacle", challengeItem, obstacle.part);
             }

@@ -85,7 +85,7 @@ public class ChallengeChapterCompleteDialog : Dialog<ChallengeChapterCompleteDia
 
 	public void OnMenuBtnClick()
 	{
-        SceneNavigator.GotoChanllengeList (false, true);
+        SceneNavigator.GotoChallengeList (false, true);
 		Close ();
 	}
 
@@ -93,7 +93,7 @@ public class ChallengeChapterCompleteDialog : Dialog<ChallengeChapterCompleteDia
 	{
         if (ChallengeInfos.Instance.currentLevelOrder == 1)
         {
-            SceneNavigator.GotoChanllengeList (false, true);
+            SceneNavigator.GotoChallengeList (false, true);
         }else {
             SceneNavigator.GotoChallenge (true);
         }

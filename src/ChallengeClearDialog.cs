@@ -115,7 +115,7 @@ public class ChallengeClearDialog : Dialog<ChallengeClearDialogContext> {
     private void OnBackClicked() 
     {
         Close();
-        SceneNavigator.GotoChanllengeList(false, true);
+        SceneNavigator.GotoChallengeList(false, true);
     }
 
 	private void OnNoButtonClicked() 

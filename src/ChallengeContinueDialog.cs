@@ -32,7 +32,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
 
     private const float MaxCountDownTime = 8.0f;
     private float countDownTime = MaxCountDownTime;
-    private bool isCancelled;
+    private bool isCountDownPaused;
 
     private bool isClickVideoBtn;
     private bool shownWatchADLoading;
@@ -52,7 +52,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
     }
 
     void Update() {
-        if (isCancelled) {
+        if (isCountDownPaused) {
             return;
         }
 
@@ -78,7 +78,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
 
             PlayShowAnimation();
 
-            isCancelled = false;
+            isCountDownPaused = false;
         }
     }
 
@@ -136,13 +136,13 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
             Reg.EventDispatcher.DispatchEvent("restart_game"); 
             PlatformUtils.ReportEvent(Tag, "use_coin", GameRecord.GetLevelName(ChallengeInfos.Instance.currentLevelOrder));
         }else {
-            isCancelled = true;
+            isCountDownPaused = true;
             DialogUtil.ShowDialog("ShopDialog");
         }
     }
 
     public void OnShopDialogClosed(AppEvent eve) {
-        isCancelled = false;
+        isCountDownPaused = false;
         if (countDownTime < MaxCountDownTime) {
             countDownTime = MaxCountDownTime;
         }
@@ -162,7 +162,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
         isClickVideoBtn = true;
         SoundHelper.Button();
         VideoController.Instance.TryLookVideo(ChallengeInfos.Instance.GetCurrentChapterId() < 2 ? AppHintRewardAd.ChallengeContinue : AppHintRewardAd.ChallengeContinue2);
-        isCancelled = true;
+        isCountDownPaused = true;
 
         PlatformUtils.ReportRealTimeEvent(Tag, "click_video_btn", string.Empty);
 		PlatformUtils.ReportEvent(Tag, "ad_click", "1");
@@ -172,7 +172,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
         tweener.Kill();
         tweener = null;
         StopVideoButtonAnim(watchVideoBtn);
-        isCancelled = true;
+        isCountDownPaused = true;
         base.Close();
     }
 
@@ -184,7 +184,7 @@ public class ChallengeContinueDialog : Dialog<ChallengeClearDialogContext>
             Close();
             Reg.EventDispatcher.DispatchEvent("restart_game"); 
         } else {
-            isCancelled = false;
+            isCountDownPaused = false;
             watchVideoBtn.interactable = false;
         }
         PlatformUtils.ReportEvent(Tag, "use_video", GameRecord.GetLevelName(ChallengeInfos.Instance.currentLevelOrder));

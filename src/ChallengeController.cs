@@ -555,7 +555,7 @@ public class ChallengeController : BasePageController
             hud.timerProgress.Pause();
         }
         
-        UserBehaviour.Instance.RecoredChallengeFailInCurrentChapter(challengeId, ChallengeInfos.Instance.GetCurrentChapter());
+        UserBehaviour.Instance.RecordChallengeFailInCurrentChapter(challengeId, ChallengeInfos.Instance.GetCurrentChapter());
         string desc = string.Format("{0}@{1}@{2}@{3}@{4}@{5}@{6}@{7}",
            GameRecord.GetCurScore(), 0, 1, 0, 0, GameRecord.CoinsVolume, 0, 0);
         PlatformUtils.ReportRealTimeEvent("level_finish", GameRecord.GetLevelName(currentLevel), desc);
@@ -576,7 +576,7 @@ public class ChallengeController : BasePageController
         {
             GameRecord.UpdateMaxScore(challengeId, GameRecord.GetCurScore());
             GameRecord.ResetScore();
-            SceneNavigator.GotoChanllengeList(true, true);
+            SceneNavigator.GotoChallengeList(true, true);
         }
     }
 

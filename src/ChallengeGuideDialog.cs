@@ -55,7 +55,7 @@ public class ChallengeGuideDialog : Dialog
         ClearAllDialogs();
 
         GameRecord.CurrentLevel++;
-        SceneNavigator.GotoChanllengeList(true, true);
+        SceneNavigator.GotoChallengeList(true, true);
 
         PlatformUtils.ReportEvent("ch_entry", "guide_dialog", levelName);
     }

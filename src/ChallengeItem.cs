@@ -31,7 +31,7 @@ public class ChallengeItem : MonoBehaviour
     /// <summary>
     /// Set by the ball on its first hit, so that the other parts score no more.
     /// </summary>
-    public bool AleadyHit { get; set; }
+    public bool AlreadyHit { get; set; }
 
     private void Awake()
     {
@@ -54,7 +54,7 @@ public class ChallengeItem : MonoBehaviour
 
     public void Show()
     {
-        AleadyHit = false;
+        AlreadyHit = false;
         moveTween = transform.DOMove(targetPosition, ShowDuration).SetEase(Ease.OutBack);
     }
 

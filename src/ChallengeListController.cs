@@ -82,7 +82,7 @@ public class ChallengeListController : BasePageController
     {
         GameRecord.ResetScore();
         SceneNavigator.StartChallenge(challengeId, true);
-        PlatformUtils.RecordLastPlayChalllengeTime();
+        PlatformUtils.RecordLastPlayChallengeTime();
         PlatformUtils.ReportEvent("challenge_click", challengeId.ToString(), string.Empty);
     }
     

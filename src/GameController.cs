@@ -109,7 +109,7 @@ public class GameController : BasePageController
         }
 
         UserStrategy.RecordRetryTimes();
-        UserBehaviour.Instance.RecordLevelStarTime();
+        UserBehaviour.Instance.RecordLevelStartTime();
         PlatformUtils.RequestNotificationOnLevelStart(currentLevel);
         Debug.Log("+++ GameController level " + currentLevel + " (" + GameRecord.GetLevelName(currentLevel) + "), ink " + inkVolume);
 

@@ -530,7 +530,7 @@ public class GameRecord
             return ChallengeInfos.Instance.currentLevelId;
         }
 
-        if (UserStrategy.IsStickmanLeveTestMode())
+        if (UserStrategy.IsStickmanLevelTestMode())
         {
             if(order - 6 >= 0 && order - 6 < GROUP_STICKMAN_LEVELS.Length)
             {
@@ -551,7 +551,7 @@ public class GameRecord
             return ChallengeInfos.Instance.currentLevelOrder;
         }
 
-        if (UserStrategy.IsStickmanLeveTestMode())
+        if (UserStrategy.IsStickmanLevelTestMode())
         {
             for (int i = 0; i < GROUP_STICKMAN_LEVELS.Length; i++)
             {
@@ -678,7 +678,7 @@ public class GameRecord
         return idArrayJson.ToString();
     }
 
-    public static bool IsExitsDownloadTask(int realLevelId){
+    public static bool IsExistsDownloadTask(int realLevelId){
         return downloadScreenshotLevelIds.Contains(realLevelId);
     }
 

@@ -92,7 +92,7 @@ public class GiftManager
     /// Two prizes: [0] for the free lucky card, [1] for the dream card (a video unless free).
     /// On the first pass of level 17 the lucky card holds the first rare stickman.
     /// </summary>
-    public GiftType[] GetScatcherGiftTypeList()
+    public GiftType[] GetScratcherGiftTypeList()
     {
         List<GiftType> lucky = new List<GiftType>() { GiftType.Coin_50_200, GiftType.Coin_200_300, GiftType.NoReward };
         List<GiftType> dream = new List<GiftType>() { GiftType.Coin_300_500, GiftType.Coin_400_600, GiftType.Coin_800_1200 };

@@ -326,7 +326,7 @@ public class HomeControllerNew : HomeController
     {
         string levelName = GameRecord.GetLevelName(GameRecord.CurrentLevel);
         SceneNavigator.mIsChallenge = true;
-        SceneNavigator.GotoChanllengeList(true);
+        SceneNavigator.GotoChallengeList(true);
         PlatformUtils.ReportEvent("ch_entry", "home_page", levelName);
         UserBehaviorUtil.TrackUserBehavior("home", "challenge_entry");
     }

@@ -148,7 +148,7 @@ public class InfiniteChallengeClearDialog : Dialog<InfiniteChallengeClearDialogC
             GameRecord.GetCurScore());
         GameRecord.ResetScore();
         Close();
-        SceneNavigator.GotoChanllengeList(false, true);
+        SceneNavigator.GotoChallengeList(false, true);
     }
 
     void OnNoButtonClicked() {

@@ -144,7 +144,7 @@ public class PauseDialog : Dialog<PauseDialogContext>
         Close();
         if (context.IsChallenge)
         {
-            SceneNavigator.GotoChanllengeList(false, true);
+            SceneNavigator.GotoChallengeList(false, true);
         }
         else
         {
@@ -230,7 +230,7 @@ public class PauseDialog : Dialog<PauseDialogContext>
         UserBehaviour.Instance.RecordAdLoaded(false);
         UserBehaviour.Instance.SetSkipLevelEnable(false);
         UserBehaviour.Instance.RecordSpinButtonShow(false);
-        SceneNavigator.GotoChanllengeList(false, true);
+        SceneNavigator.GotoChallengeList(false, true);
         PlatformUtils.ReportEvent("ch_entry", "pause_dialog", lvName);
 
         UserBehaviorUtil.TrackUserBehavior(pageName, "back_challenge", true);

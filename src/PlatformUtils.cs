@@ -194,7 +194,7 @@ public static class PlatformUtils
         PlayerPrefs.Save();
     }
 
-    public static void RecordLastPlayChalllengeTime() { Record("last_play_challenge_time"); }
+    public static void RecordLastPlayChallengeTime() { Record("last_play_challenge_time"); }
     public static void RequestNotificationOnLevelStart(int level) { Record("notification_on_level_start", level); }
     public static void performHapticFeedback() { Record("haptic_feedback"); }
     // The phone's notification permission request (native), logged.

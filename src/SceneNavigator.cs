@@ -181,7 +181,7 @@ public class SceneNavigator
     }
 
     //挑战模式选单列表
-    public static void GotoChanllengeList(bool forward = true, bool animated = true)
+    public static void GotoChallengeList(bool forward = true, bool animated = true)
     {
         Debug.Log("+++ SceneNavigator_GotoChanllengeList");
         Evledex4Unity.Instance.HiddenVideoIcon();

@@ -42,7 +42,7 @@ public class ScratcherDialog : Dialog<ScratcherDialogContext>
 
         isClosed = false;
 
-        GiftType[] scratcherGiftTypeList = GiftManager.Instance.GetScatcherGiftTypeList();
+        GiftType[] scratcherGiftTypeList = GiftManager.Instance.GetScratcherGiftTypeList();
         this.luckyCardItem.SetCardInfo(scratcherGiftTypeList[0], false);
         this.dreamCardItem.SetCardInfo(scratcherGiftTypeList[1], !this.dialogContext.IsRewardFree);
 

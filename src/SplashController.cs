@@ -44,7 +44,7 @@ public class SplashController : MonoBehaviour
         {
             string levelName = GameRecord.GetLevelName(GameRecord.CurrentLevel);
             SceneNavigator.mIsChallenge = true;
-            SceneNavigator.GotoChanllengeList(false, true);
+            SceneNavigator.GotoChallengeList(false, true);
             PlatformUtils.ReportEvent("ch_entry", "notify", levelName);
             flag = true;
         }

@@ -303,7 +303,7 @@ public class UserBehaviour {
 		return this.passTotalInk;
 	}
 
-	public void RecoredChallengeFailInCurrentChapter(int challengeId ,int chapterId)
+	public void RecordChallengeFailInCurrentChapter(int challengeId ,int chapterId)
 	{
 		if(this.curChallengeId != challengeId || this.curChapterId != chapterId)
 		{
@@ -323,7 +323,7 @@ public class UserBehaviour {
 		return this.challengeFailCount;
 	}
 
-	public void RecordLevelStarTime()
+	public void RecordLevelStartTime()
 	{
 		int levelStartTime = TimeUtil.GetCurentUnixTimeStamp();
 		PlayerPrefs.SetInt("level_start_time", levelStartTime);

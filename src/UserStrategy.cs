@@ -688,7 +688,7 @@ public class UserStrategy {
         return currentLevel > 10 && (currentLevel % 10 == 1) && currentLevel >= maxLevel;
     }
 
-    public static bool IsStickmanLeveTestMode() {
+    public static bool IsStickmanLevelTestMode() {
         return ConfigController.IsStickmanLevelTest() == 1;
     }
 

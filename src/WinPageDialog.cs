@@ -996,7 +996,7 @@ public class WinPageDialog : Dialog<WinPageDialogContext>
             string levelName = GameRecord.GetLevelName(GameRecord.CurrentLevel);
             Close();
             SceneNavigator.mIsChallenge = true;
-            SceneNavigator.GotoChanllengeList(true);
+            SceneNavigator.GotoChallengeList(true);
             PlatformUtils.ReportEvent("ch_entry", "win_page_guide", levelName);
             UserBehaviorUtil.TrackUserBehavior("win", "win_challenge", true);
         }

@@ -254,7 +254,7 @@ public class RewardTests : System.IDisposable
         var dream = new HashSet<GiftType>();
         for (int i = 0; i < 200; i++)
         {
-            GiftType[] gifts = GiftManager.Instance.GetScatcherGiftTypeList();
+            GiftType[] gifts = GiftManager.Instance.GetScratcherGiftTypeList();
             lucky.Add(gifts[0]);
             dream.Add(gifts[1]);
         }
@@ -276,7 +276,7 @@ public class RewardTests : System.IDisposable
         dream.Clear();
         for (int i = 0; i < 200; i++)
         {
-            GiftType[] gifts = GiftManager.Instance.GetScatcherGiftTypeList();
+            GiftType[] gifts = GiftManager.Instance.GetScratcherGiftTypeList();
             lucky.Add(gifts[0]);
             dream.Add(gifts[1]);
         }
@@ -284,9 +284,9 @@ public class RewardTests : System.IDisposable
         Assert.Equal(new HashSet<GiftType> { GiftType.Coin_300_500, GiftType.Coin_400_600, GiftType.Coin_800_1200 }, dream);
 
         GameRecord.CurrentLevel = GameRecord.MaxPassedLevel = 22;
-        Assert.Equal(GiftType.Stickman, GiftManager.Instance.GetScatcherGiftTypeList()[0]);
+        Assert.Equal(GiftType.Stickman, GiftManager.Instance.GetScratcherGiftTypeList()[0]);
         GameRecord.MaxPassedLevel = 30;
-        Assert.NotEqual(GiftType.Stickman, GiftManager.Instance.GetScatcherGiftTypeList()[0]);
+        Assert.NotEqual(GiftType.Stickman, GiftManager.Instance.GetScratcherGiftTypeList()[0]);
     }
 
     [Fact]
