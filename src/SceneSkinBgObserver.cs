@@ -25,7 +25,7 @@ public class SceneSkinBgObserver : MonoBehaviour
         if (spriteRenderer != null)
         {
             float sizeRate = 0.5625f;
-            float screenRate = (float)Screen.width / (float)Screen.height;
+            float screenRate = (float)Screen.width / Screen.height;
             spriteRenderer.sprite = SceneSkinManager.Instance.CurrentColorBgSprite;
             if (SceneSkinManager.Instance.CurrentSkinType == SceneSkinType.Sky ||
                 SceneSkinManager.Instance.CurrentSkinType == SceneSkinType.Candy)

@@ -24,21 +24,21 @@ public class SplashController : MonoBehaviour
 
     public bool HandleNotification()
     {
-        bool flag = false;
+        bool handled = false;
         if (!Reg.isFromHintNotify && PlatformUtils.IsFromHintVideoNotify())
         {
             SceneNavigator.GotoLevelList(true, GameRecord.MaxPassedLevel + 1, false);
-            flag = true;
+            handled = true;
         }
         else if (!Reg.isFromStickManNotify && PlatformUtils.IsFromStickManNotify())
         {
             SceneNavigator.GotoLevelList(true, GameRecord.MaxPassedLevel + 1, false);
-            flag = true;
+            handled = true;
         }
         else if (!Reg.isFromSuperBundleNotify && PlatformUtils.IsFromSuperBundleNotify())
         {
             SceneManager.LoadScene(UserStrategy.GetHomeSceneName());
-            flag = true;
+            handled = true;
         }
         else if (!Reg.isFromChallengeNotify && PlatformUtils.IsFromChallengeNotify())
         {
@@ -46,7 +46,7 @@ public class SplashController : MonoBehaviour
             SceneNavigator.mIsChallenge = true;
             SceneNavigator.GotoChallengeList(false, true);
             PlatformUtils.ReportEvent("ch_entry", "notify", levelName);
-            flag = true;
+            handled = true;
         }
         else if (!Reg.isFromVideoCommentNotify && PlatformUtils.IsFromVideoLikeNotify())
         {
@@ -60,13 +60,13 @@ public class SplashController : MonoBehaviour
                 int orderById = GameRecord.GetOrderById(videoLikeNotifyDisplayLevel);
                 SceneNavigator.GotoLevelList(true, orderById, false);
             }
-            flag = true;
+            handled = true;
         }
         else if (!Reg.isFromRewardNotify && PlatformUtils.IsFromRewardNotify())
         {
             SceneManager.LoadScene(UserStrategy.GetHomeSceneName());
-            flag = true;
+            handled = true;
         }
-        return flag;
+        return handled;
     }
 }
