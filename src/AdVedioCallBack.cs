@@ -55,7 +55,7 @@ public partial class AdVedioCallBack : MonoBehaviour
         }
     }
 
-    private IEnumerator delayNomal(string index)
+    private IEnumerator delayNormal(string index)
     {
         yield return new WaitForSeconds(0.2f);
         Evledex4Unity.Instance.AndroidFullAd(index);
@@ -69,7 +69,7 @@ public partial class AdVedioCallBack : MonoBehaviour
 
     public void showDelayFull(string index)
     {
-        StartCoroutine("delayNomal", index);
+        StartCoroutine("delayNormal", index);
     }
 
     public void showDelayOver()

@@ -41,7 +41,7 @@ public class BlockSpawner : MonoBehaviour
 
     // Stage 1 has no blocks (difficulty 0); each later stage plays half its hits at the previous
     // difficulty and half at the next, up to MaxDifficulty.
-    public static List<int> GetStageDifficulity(int stage)
+    public static List<int> GetStageDifficulties(int stage)
     {
         int hard = Mathf.Min(stage - 1, MaxDifficulty);
         int easy = Mathf.Max(hard - 1, 0);

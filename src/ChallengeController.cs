@@ -486,7 +486,7 @@ public class ChallengeController : BasePageController
         // 进入新的 stage
         if (currentStage != lastStage)
         {
-            Reg.CurrentStageDifficulties = BlockSpawner.GetStageDifficulity(currentStage);
+            Reg.CurrentStageDifficulties = BlockSpawner.GetStageDifficulties(currentStage);
         }
         else // 难度值使用完，移除掉
         {

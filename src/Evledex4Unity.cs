@@ -295,7 +295,7 @@ public class Evledex4Unity
         Debug.Log(loginfo);
     }
 
-    public void HideChildeByName(GameObject go, string[] names)
+    public void HideChildByName(GameObject go, string[] names)
     {
         Transform[] childs = go.GetComponentsInChildren<Transform>();
         string loginfo = "+++ GameObject " + go.name + " has childs as follow: ";

@@ -243,7 +243,7 @@ public class SceneNavigator
 
         Reg.HitHead = 0;
         Reg.HitHeadOffsetForTimeCalc = 0;
-        Reg.CurrentStageDifficulties = BlockSpawner.GetStageDifficulity(Reg.CalculateStage(-1));
+        Reg.CurrentStageDifficulties = BlockSpawner.GetStageDifficulties(Reg.CalculateStage(-1));
 
         mIsChallenge = true;
         mIsForward = true;

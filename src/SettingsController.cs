@@ -43,7 +43,7 @@ public class SettingsController : BasePageController
 		ShowVIPFeatures ();
 		Evledex4Unity.Instance.LogGOsChildsName(loginObj.transform.parent.gameObject);
 		string[] keepGo = {"Hello","Stars"};
-		Evledex4Unity.Instance.HideChildeByName (loginObj.transform.parent.gameObject, keepGo);
+		Evledex4Unity.Instance.HideChildByName (loginObj.transform.parent.gameObject, keepGo);
     }
 
     private void OnDestroy()

@@ -234,7 +234,7 @@ public class ChallengeTests
         };
         foreach (var stage in expected)
         {
-            var difficulties = BlockSpawner.GetStageDifficulity(stage.Key);
+            var difficulties = BlockSpawner.GetStageDifficulties(stage.Key);
             Assert.Equal(Reg.HitsPerStage, difficulties.Count);
             Assert.All(difficulties.GetRange(0, 5), d => Assert.Equal(stage.Value[0], d));
             Assert.All(difficulties.GetRange(5, 5), d => Assert.Equal(stage.Value[1], d));
